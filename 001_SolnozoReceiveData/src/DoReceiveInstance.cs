@@ -236,7 +236,7 @@ namespace Solnozo.ReceiveData
             if (webServer != null)
             {
                 XmlDocument info = new XmlDocument();
-                info.LoadXml(webServer.SectionInformation.GetRawXml());
+                info.Load(config.FilePath); // Mono gives no raw XML for an IgnoreSection
                 XmlNodeList nodeList = info.GetElementsByTagName("requestLimits");
                 if (nodeList.Count > 0)
                 {

@@ -4,6 +4,7 @@ using System.Web.SessionState;
 using log4net;
 using log4net.Config;
 using System.Net;
+using Quartz;
 
 namespace Solnozo.ReceiveData
 {
@@ -87,7 +88,7 @@ namespace Solnozo.ReceiveData
             Quartz.ISchedulerFactory schedulerFactory = new Quartz.Impl.StdSchedulerFactory();
             // StdSchedulerFactory returns a scheduler shared within the process; job and trigger
             // identities must be unique in it, so scheduling again with the same name fails.
-            Quartz.IScheduler sched = schedulerFactory.GetScheduler();
+            Quartz.IScheduler sched = schedulerFactory.GetScheduler().Result;
             sched.ScheduleJob(job, trigger);
             sched.Start();
 

@@ -1,6 +1,5 @@
 using System.Web;
 using eDocument.Consumer;
-using Solnozo.Administrator.Properties;
 
 namespace Solnozo.Administrator
 {

@@ -5,7 +5,6 @@ using Brevity;
 using eDocument.Consumer;
 using eDocument.Core.Services;
 using Solnozo.Administrator.Controls;
-using Solnozo.Administrator.WebServices;
 using Brevity.Velocity;
 using Service = eDocument.Core.Services.Service;
 

@@ -14,7 +14,7 @@ namespace Solnozo.Administrator
 		{
 			SessionData.Consumer = null;
 			Session.Abandon();
-			Response.Redirect( "~/Login.aspx", false );
+			Response.Redirect( "~/LogIn.aspx", false );
 		}
 	}
 }

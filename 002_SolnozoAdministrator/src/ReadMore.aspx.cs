@@ -77,6 +77,7 @@ namespace Solnozo.Administrator {
 			this.dgReadMoresOnEDocumentTemplate.UpdateCommand += new System.Web.UI.WebControls.DataGridCommandEventHandler(this.dgReadMoresOnEDocumentTemplate_UpdateCommand);
 			this.dgReadMoresOnEDocumentTemplate.DeleteCommand += new System.Web.UI.WebControls.DataGridCommandEventHandler(this.dgReadMoresOnEDocumentTemplate_DeleteCommand);
 			this.dgReadMoresOnEDocumentTemplate.ItemCreated +=new DataGridItemEventHandler(dgReadMoresOnEDocumentTemplate_ItemCreated);
+			this.dgReadMoresOnEDocumentTemplate.ItemDataBound += new DataGridItemEventHandler(dgReadMoresOnEDocumentTemplate_ItemDataBound);
         }
 		#endregion
 		

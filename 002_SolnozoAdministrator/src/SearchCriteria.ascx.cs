@@ -2,7 +2,6 @@ using System;
 using Common.Logging;
 using eDocument.Core.Services;
 using Solnozo.Administrator.Common;
-using Solnozo.Administrator.Classes;
 using Solnozo.Administrator.StatisticsService;
 using System.Web.UI.WebControls;
 using System.Collections.Generic;

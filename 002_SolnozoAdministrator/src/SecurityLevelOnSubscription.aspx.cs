@@ -7,7 +7,6 @@ using eDocument.Consumer;
 using eDocument.Consumer.Service;
 using Solnozo.Administrator.Common;
 using Solnozo.Administrator.Controls;
-using Solnozo.Administrator.Properties;
 
 namespace Solnozo.Administrator
 {

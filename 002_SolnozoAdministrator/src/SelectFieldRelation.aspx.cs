@@ -11,9 +11,7 @@ using Solnozo.Administrator.Controls.FieldRelation;
 using Common.Logging;
 using Brevity.StringTemplate;
 
-using eDocument.Controls.SpecialFields;
 using eDocument.Core.Services.Service;
-using eDocument.Core.SecurityUtil;
 using eDocument.Consumer;
 using eDocument.Consumer.Service;
 

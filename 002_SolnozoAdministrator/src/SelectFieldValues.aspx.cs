@@ -14,7 +14,6 @@ using Solnozo.Administrator.Controls.FieldRelation;
 using Common.Logging;
 using Brevity.StringTemplate;
 using eDocument.Core.Services.Service;
-using eDocument.Core.SecurityUtil;
 using eDocument.Consumer;
 using eDocument.Consumer.Service;
 using eDocument.Controls.FieldRelations;

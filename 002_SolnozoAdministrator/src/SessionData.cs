@@ -8,13 +8,11 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
 using eDocument.Core.Services.Service;
-using eDocument.Core.SecurityUtil;
 using eDocument.Consumer;
 using eDocument.Controls;
 using eDocument.Controls.FieldRelations;
 using eDocument.Consumer.Service;
 
-using eDocument.Controls.SpecialFields;
 
 namespace Solnozo.Administrator
 {

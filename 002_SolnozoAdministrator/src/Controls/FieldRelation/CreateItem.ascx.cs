@@ -32,7 +32,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation
         private Calendar cldFrom;
         private Calendar cldTo;
         public event System.EventHandler ItemCreated;
-        public event eDocument.Controls.FieldRelations.ItemEventHandler ItemEvent;
+        public event ItemEventHandler ItemEvent;
 
         private void OnItemCreated(EventArgs e)
         {

@@ -1,0 +1,1 @@
+<%@ Application Inherits="Solnozo.ReceiveData.Global" Language="C#" %>
