@@ -186,7 +186,7 @@ Identifikator xpath = //klage
         public void StartedSiteFilesAPostShowsStatusAndRunsTheUpdater()
         {
             string ini = Path.Combine(dir, "site.ini");
-            File.WriteAllText(ini, "[Config]\nCreate directories = on\n[Default]\nSoknader path = " + dir + "/site\n");
+            File.WriteAllText(ini, "[Config]\nUpdate cron expression = 0/1 * * * * ?\n[Default]\nSoknader path = " + dir + "/site\n");
             using (var site = new StartedSite("receive", "DoReceiveInstance.ashx", new Dictionary<string, string> { { "SETTINGS", ini } }))
             {
                 var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
@@ -196,6 +196,10 @@ Identifikator xpath = //klage
                 Assert.Equal(HttpStatusCode.OK, posted.StatusCode);
                 Assert.True(File.Exists(Path.Combine(dir, "site", "Web_WEBWEB.xml")));
                 Assert.Equal(600, (int)client.PostAsync(handler, new StringContent("<Respons FormID=\"Web\"/>")).Result.StatusCode);
+
+                string updateFile = site.RunDir + "/web/update.txt";
+                for (int i = 0; i < 100 && !File.Exists(updateFile); i++) System.Threading.Thread.Sleep(100);
+                Assert.Contains("No update source configured", File.ReadAllText(updateFile));
 
                 var update = client.GetAsync(handler + "?update=1").Result;
                 Assert.Equal(HttpStatusCode.Found, update.StatusCode);
