@@ -40,7 +40,7 @@ namespace Solnozo.Administrator
                 t.Add("alltemplates", (templateNames == null));
                 t.Add("templates", templateNames);
 
-                lblText.Text = HttpUtility.HtmlEncode(t.ToString());
+                lblText.Text = HttpUtility.HtmlEncode(t.Render());
             }
         }
     }

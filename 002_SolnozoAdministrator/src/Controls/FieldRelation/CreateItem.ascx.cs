@@ -87,6 +87,99 @@ namespace Solnozo.Administrator.Controls.FieldRelation
             }
         }
 
+        /// <summary>
+        /// One row per text box: the key field (value and caption with two key-value fields,
+        /// caption alone otherwise), each dependent field, the dates with their calendars, then the
+        /// buttons. The value box must come right before the caption box in _controls.
+        /// </summary>
+        protected override void CreateChildControls()
+        {
+            _controls = new ArrayList();
+            lblMissingKeyField = new Label();
+            lblInvalidFromDate = new Label();
+            lblInvalidToDate = new Label();
+            lblMissingKeyField.ForeColor = System.Drawing.Color.Red;
+            lblInvalidFromDate.ForeColor = System.Drawing.Color.Red;
+            lblInvalidToDate.ForeColor = System.Drawing.Color.Red;
+
+            if (SessionData.FieldRelation == null || SessionData.FieldRelation.KeyField == null) return;
+
+            Table table = new Table();
+            this.Controls.Add(table);
+
+            FieldWrapper keyField = (FieldWrapper)SessionData.FieldRelation.KeyField;
+            if (ModulHjelper.HasTwoKeyValueFields(SessionData.Consumer))
+            {
+                AddTextBoxRow(table, keyField.Caption + " verdi", keyField.Field.InnerGuid);
+                AddTextBoxRow(table, keyField.Caption + " ledetekst", keyField.Field.InnerGuid + "_caption", lblMissingKeyField);
+            }
+            else
+            {
+                AddTextBoxRow(table, keyField.Caption, keyField.Field.InnerGuid + "_caption", lblMissingKeyField);
+            }
+
+            if (SessionData.FieldRelation.DependentFields != null)
+            {
+                foreach (DependentField df in SessionData.FieldRelation.DependentFields)
+                {
+                    // Nested field relations get their values on their own page.
+                    if (((FieldWrapper)df).Field is eDocument.Controls.FieldRelations.FieldRelation)
+                        continue;
+                    AddTextBoxRow(table, ((FieldWrapper)df).Caption, ((FieldWrapper)df).Field.Name);
+                }
+            }
+
+            Button btnShowHideFromCalendar = new Button();
+            btnShowHideFromCalendar.Text = "Kalender";
+            btnShowHideFromCalendar.Click += new EventHandler(btnShowHideFromCalendar_Click);
+            cldFrom = new Calendar();
+            cldFrom.Visible = _cldFromVisible;
+            cldFrom.SelectionChanged += new EventHandler(cldFrom_SelectionChanged);
+            txtFromDate = AddTextBoxRow(table, "Fra dato", "___from", btnShowHideFromCalendar, lblInvalidFromDate, cldFrom);
+            txtFromDate.MaxLength = 10;
+
+            Button btnShowHideToCalendar = new Button();
+            btnShowHideToCalendar.Text = "Kalender";
+            btnShowHideToCalendar.Click += new EventHandler(btnShowHideToCalendar_Click);
+            cldTo = new Calendar();
+            cldTo.Visible = _cldToVisible;
+            cldTo.SelectionChanged += new EventHandler(cldTo_SelectionChanged);
+            txtToDate = AddTextBoxRow(table, "Til dato", "___to", btnShowHideToCalendar, lblInvalidToDate, cldTo);
+            txtToDate.MaxLength = 10;
+
+            LinkButton lnkCreateItem = new LinkButton();
+            lnkCreateItem.Text = "[Opprett]";
+            lnkCreateItem.Click += new EventHandler(lnkCreateItem_Click);
+            LinkButton lnkEmptyItem = new LinkButton();
+            lnkEmptyItem.Text = "[Tøm]";
+            lnkEmptyItem.Click += new EventHandler(lnkEmptyItem_Click);
+            TableRow tr = new TableRow();
+            table.Rows.Add(tr);
+            tr.Cells.Add(new TableCell());
+            tr.Cells.Add(new TableCell());
+            tr.Cells[1].Controls.Add(lnkCreateItem);
+            tr.Cells[1].Controls.Add(new LiteralControl("&nbsp;"));
+            tr.Cells[1].Controls.Add(lnkEmptyItem);
+        }
+
+        private TextBox AddTextBoxRow(Table table, string caption, string id, params Control[] extra)
+        {
+            TextBox txt = new TextBox();
+            txt.ID = id;
+            txt.Width = Unit.Pixel(300);
+            _controls.Add(txt);
+
+            TableRow tr = new TableRow();
+            table.Rows.Add(tr);
+            tr.Cells.Add(new TableCell());
+            tr.Cells.Add(new TableCell());
+            tr.Cells.Add(new TableCell());
+            tr.Cells[0].Text = HttpUtility.HtmlEncode(caption);
+            tr.Cells[1].Controls.Add(txt);
+            foreach (Control c in extra) tr.Cells[2].Controls.Add(c);
+            return txt;
+        }
+
 		private void lnkCreateItem_Click(object sender, EventArgs e)
 		{
 		    // Kept outside the try so the duplicate-key message in the outer catch can show the

@@ -1,0 +1,1 @@
+<%@ Application Inherits="Solnozo.Administrator.Global" Language="C#" %>

@@ -1,0 +1,13 @@
+<%@ Page Language="C#" MasterPageFile="~/Kundeadministrator.Master" AutoEventWireup="true" Inherits="Solnozo.Administrator.ShowFieldRelation" %>
+<%@ Register TagPrefix="sol" Namespace="Solnozo.Administrator.Controls" Assembly="Solnozo.Administrator" %>
+<asp:Content ContentPlaceHolderID="Main" runat="server">
+	<asp:Panel ID="pnlBreadCrumb" runat="server"><sol:Breadcrumb ID="breadcrumb1" runat="server" /></asp:Panel>
+	<asp:Panel ID="pnlHeading" runat="server"><h2>Feltverdier for <asp:Label ID="lblTemplateName" runat="server" /></h2></asp:Panel>
+	<asp:Panel ID="pnlMessage" runat="server"><asp:Label ID="lblMessage" runat="server" /></asp:Panel>
+	<asp:Panel ID="pnlContent" runat="server">
+		<asp:Panel ID="pnlCreateItem" runat="server" />
+		<asp:HyperLink ID="lnkUseExisting" runat="server" Text="Hent eksisterende verdier" />
+		| <asp:HyperLink ID="lnkFetchXml" runat="server" Text="Importere fra XML" />
+		<asp:Panel ID="pnlItems" runat="server" />
+	</asp:Panel>
+</asp:Content>
