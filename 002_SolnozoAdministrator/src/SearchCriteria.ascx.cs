@@ -146,7 +146,7 @@ namespace Solnozo.Administrator
 				lblInvalidToDate.Text = "Til dato kan ikke være større enn dagens dato.";
 				return false;
 			}
-			if (!string.IsNullOrEmpty(ReferenceNumber) && !Regex.Match(ReferenceNumber, "[A-Za-z]{6}").Success) {
+			if (!string.IsNullOrEmpty(ReferenceNumber) && !Regex.Match(ReferenceNumber, "^[A-Za-z]{6}$").Success) {
 				lblInvalidReferenceNumber.Text = "Referansenummer må bestå av 6 bokstaver.";
 				return false;
 			}

@@ -289,6 +289,7 @@ namespace Solnozo.Administrator.Controls
             eDocumentDataSet.SubscriptionRow sub = proxy.GetSubscription(_subscribedTemplate.SubscriptionID);
             sub.DifiSign = mycheckbox.Checked;
             proxy.UpdateSubscription(SessionData.Consumer.Username, SessionData.Consumer.Password, sub);
+            SessionData.CategoriesTemplatesDataSet.SubscribedEDocumentTemplate.FindBySubscriptionID(_subscribedTemplate.SubscriptionID).DifiSign = mycheckbox.Checked;
         }
 
         /// <summary>

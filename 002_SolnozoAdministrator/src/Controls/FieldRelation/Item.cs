@@ -1010,13 +1010,15 @@ namespace Solnozo.Administrator.Controls.FieldRelation
                     log.Debug("Setting ItemMode = ItemMode.View");
                     this.ItemMode = ItemMode.View;
 
-                    // Rebuilt in View mode; the message set after this is lost because the label
-                    // is only made in Edit mode.
+                    // Rebuilt in View mode; the label is only made in Edit mode, so the warning
+                    // gets a cell of its own in the view row.
                     CreateChildControls();
 
 
                     if (!itemChanged)
                     {
+                        Cells.Add(new TableCell());
+                        Cells[Cells.Count - 1].Controls.Add(lblMessage);
                         SetWarnMessage("Ingen endringer ble gjort. Verdi ikke lagret.");
                     }
 				}

@@ -640,6 +640,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
 					ConsumerService cs = new ConsumerService();
 					cs.CreateXmlIntegrationAdapter(ds);
 					ItemEventArgs eea = new ItemEventArgs(true, "XML kilde lagret.");
+					OnItemEvent(eea);
 					OnItemCreated(new EventArgs());
 				}
 				catch (Exception ex)
