@@ -95,6 +95,7 @@ namespace Solnozo.Tests
         public string Html { get; private set; }
         public Uri Url { get; private set; }
         public HttpStatusCode Status { get; private set; }
+        public string ContentType { get; private set; }
 
         public Browser(string baseUrl)
         {
@@ -151,6 +152,7 @@ namespace Solnozo.Tests
             HttpResponseMessage response = client.SendAsync(request).Result;
             Status = response.StatusCode;
             Url = response.RequestMessage.RequestUri;
+            ContentType = response.Content.Headers.ContentType == null ? null : response.Content.Headers.ContentType.ToString();
             Html = response.Content.ReadAsStringAsync().Result;
             return Html;
         }

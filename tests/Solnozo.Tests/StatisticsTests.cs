@@ -143,6 +143,7 @@ namespace Solnozo.Tests
             Browser b = Search();
             Post(b, All, "01.10.2026", "30.11.2026");
             b.PostBack("ctl00$Main$SearchTemplateResult1$lnkCsv", "");
+            Assert.StartsWith("text/csv", b.ContentType);
             // The body is ISO-8859-1: read as UTF-8, its ø is not a character.
             Assert.Equal("Skjermdialog;FormID;Mottatt;Overf\uFFFDring avbrutt;Totalt antall utfylt\nBygges\uFFFDknad;;1;0;1\n"
                 + "Melding om skolebytte;SK-02;1;1;2\nS\uFFFDknad om barnehageplass;BH-01;4;2;6\n", b.Html);
