@@ -18,6 +18,7 @@ esac
 fcgi=${3:-$((port + 1000))}
 run=${RUN_DIR:-$(mktemp -d /tmp/solnozo-$app.XXXXXX)}
 mkdir -p "$run"
+chmod 755 "$run"
 
 if [ "$app" = receive ]; then
 	cp -r "$here/001_SolnozoReceiveData/src" "$run/web"

@@ -74,7 +74,7 @@ namespace Solnozo.ReceiveData
                     try
                     {
                         context.Response.StatusCode = result.ErrorCode;
-                        string description = String.Format("{0} - {1}", result.Exception.Message, result.Exception.StackTrace.Replace(Environment.NewLine, " "));
+                        string description = String.Format("{0} - {1}", result.Exception.Message, result.Exception.StackTrace).Replace(Environment.NewLine, " ");
                         description = description.Length > 500 ? description.Substring(0, 500) : description;
                         context.Response.StatusDescription = description;
                     }

@@ -34,7 +34,7 @@
 				<ItemTemplate><%# Eval("URL") %></ItemTemplate>
 				<EditItemTemplate>
 					<asp:TextBox ID="dgTxtUrl" runat="server" Text='<%# Eval("URL") %>' />
-					<asp:CustomValidator ID="dgUrlValidator" runat="server" ControlToValidate="dgTxtUrl" OnServerValidate="CheckUrlOnUpdate" ValidationGroup="dg" Text="Ugyldig URL." />
+					<asp:CustomValidator ID="dgUrlValidator" runat="server" ControlToValidate="dgTxtUrl" OnServerValidate="CheckUrlOnUpdate" ValidateEmptyText="true" ValidationGroup="dg" Text="Ugyldig URL." />
 				</EditItemTemplate>
 			</asp:TemplateColumn>
 			<asp:TemplateColumn HeaderText="Nytt vindu">

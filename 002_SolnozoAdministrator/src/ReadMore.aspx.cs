@@ -83,6 +83,7 @@ namespace Solnozo.Administrator {
 		
 		protected void Page_Load(object sender, System.EventArgs e) {
 			// Populer "breadcrumbs"...
+		    SessionData.CategoryName = CategoryName;
 		    Solnozo.Administrator.Controls.Breadcrumb.Reset();
             Solnozo.Administrator.Controls.Breadcrumb.Push(SessionData.CategoryName, null);
             Solnozo.Administrator.Controls.Breadcrumb.Push(TemplateName, null);
@@ -107,7 +108,6 @@ namespace Solnozo.Administrator {
 				lblTemplateName.Text = TemplateName;									
 
 				SessionData.SubscriptionID = subscriptionID;
-			    SessionData.CategoryName = CategoryName;
 
                 if(!IsPostBack) { 
 					// Set focus to first input field

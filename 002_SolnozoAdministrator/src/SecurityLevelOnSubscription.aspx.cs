@@ -52,6 +52,7 @@ namespace Solnozo.Administrator
         #region Event handlers
         protected void Page_Load(object sender, System.EventArgs e)
         {
+            SessionData.CategoryName = CategoryName;
             Breadcrumb.Reset();
             Breadcrumb.Push(SessionData.CategoryName);
             Breadcrumb.Push(TemplateName);
@@ -76,7 +77,6 @@ namespace Solnozo.Administrator
 
                     //We keep track of the subscriptionID and categoryName for later roundtrips
                     SessionData.SubscriptionID = subscriptionID;
-                    SessionData.CategoryName = CategoryName;
 
                     IsIdportenProvided = ModulHjelper.IdPortenAuthentication(SessionData.Consumer);
                     if (!IsIdportenProvided)

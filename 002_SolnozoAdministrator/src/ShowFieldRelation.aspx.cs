@@ -63,6 +63,8 @@ namespace Solnozo.Administrator
 						lnkFetchXml.NavigateUrl += "&ParentFieldRelationName=" + Request.QueryString["ParentFieldRelationName"];
 					}
                     lnkUseExisting.NavigateUrl = "~/SelectFieldValues.aspx?FieldRelationCaption=" + HttpContext.Current.Request.QueryString["FieldRelationCaption"];
+					if (!string.IsNullOrEmpty(Request.QueryString["ParentKeyValueID"]))
+						lnkUseExisting.NavigateUrl += "&ParentKeyValueID=" + Request.QueryString["ParentKeyValueID"];
 
 					lblTemplateName.Text = SessionData.eDocumentTemplateName;
 

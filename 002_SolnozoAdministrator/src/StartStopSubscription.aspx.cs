@@ -42,6 +42,7 @@ namespace Solnozo.Administrator
 
         protected void Page_Load(object sender, System.EventArgs e)
 		{
+            SessionData.CategoryName = CategoryName;
             Breadcrumb.Reset();
             Breadcrumb.Push(SessionData.CategoryName);
             Breadcrumb.Push(TemplateName);
@@ -66,7 +67,6 @@ namespace Solnozo.Administrator
 					lblTemplateName.Text = TemplateName;
 				    
                     SessionData.SubscriptionID = subscriptionID;
-					SessionData.CategoryName = CategoryName;
 
 					//First page load
 					if (!IsPostBack)
