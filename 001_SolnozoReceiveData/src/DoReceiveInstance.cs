@@ -428,7 +428,7 @@ namespace Solnozo.ReceiveData
         /// </summary>
         /// <param name="value">string with any characters</param>
         /// <returns>Returns a string with asterisks.</returns>
-        private static string GetAsterisks(string value)
+        internal static string GetAsterisks(string value)
         {
             if (String.IsNullOrEmpty(value))
                 return value;

@@ -47,7 +47,7 @@ namespace Solnozo.ReceiveData
                     {
                         foreach (string key in config.GetKeys())
                         {
-                            log.Info("Settings.ini [" + config.Name + "] " + key + " = " + config.Get(key));
+                            log.Info("Settings.ini [" + config.Name + "] " + key + " = " + DoReceiveInstance.GetAsterisks(config.Get(key)));
                         }
                     }
                 }

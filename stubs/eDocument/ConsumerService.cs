@@ -341,11 +341,9 @@ namespace eDocument.Consumer
 					item.KeyValue.ParentKeyValueID = request.ParentKeyValueID;
 					foreach (DependentValue dv in item.DependentValue) dv.DependentValueID = Guid.NewGuid();
 					Insert(ds, item);
-					r.Count++;
 				}
 			});
 			r.IsSuccess = true;
-			r.Message = r.Count + " verdier kopiert.";
 			return r;
 		}
 

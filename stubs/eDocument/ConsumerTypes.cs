@@ -55,10 +55,7 @@ namespace eDocument.Consumer.Service
 		public Guid ParentKeyValueID { get; set; }
 	}
 
-	public class DuplicateFieldValuesResponse : ServiceResponse
-	{
-		public int Count { get; set; }
-	}
+	public class DuplicateFieldValuesResponse : ServiceResponse { }
 
 	[Serializable]
 	public class KeyXPath

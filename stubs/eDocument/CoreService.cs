@@ -45,7 +45,6 @@ namespace eDocument.Core.Services.Service
 	{
 		public Guid eDocumentTemplateID { get; set; }
 		public string Name { get; set; }
-		public string FormID { get; set; }
 	}
 
 	public class GetTemplatesResponse : ServiceResponse { public TemplateInfo[] Templates { get; set; } }
@@ -150,7 +149,6 @@ namespace eDocument.Core.Services
 					TemplateInfo i = new TemplateInfo();
 					i.eDocumentTemplateID = t.eDocumentTemplateID;
 					i.Name = t.Name;
-					i.FormID = t.IsFormIDNull() ? null : t.FormID;
 					list[t.Name + t.eDocumentTemplateID] = i;
 				}
 				GetTemplatesResponse r = new GetTemplatesResponse();

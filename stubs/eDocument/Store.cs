@@ -68,12 +68,6 @@ namespace eDocument.Server
 			}
 		}
 
-		/// <summary>The current data (read again if the file changed). Read it only; change it through Write.</summary>
-		public static eDocumentDataSet Data
-		{
-			get { return Read(ds => ds); }
-		}
-
 		/// <summary>The consumer with this username and password, or null.</summary>
 		public static eDocumentDataSet.ConsumerRow FindConsumer(string username, string password)
 		{

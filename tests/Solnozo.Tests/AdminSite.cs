@@ -12,7 +12,7 @@ using Xunit;
 namespace Solnozo.Tests
 {
     /// <summary>
-    /// One program started with the README's start script on free ports, in its own run folder.
+    /// One program started with the README's start script on free ports, in the run folder it makes.
     /// </summary>
     public class StartedSite : IDisposable
     {
@@ -26,14 +26,13 @@ namespace Solnozo.Tests
             while (!File.Exists(Path.Combine(root, "start.sh")))
                 root = Path.GetDirectoryName(root.TrimEnd('/'));
             int port = FreePort(), fcgi = FreePort();
-            RunDir = Path.Combine(Path.GetTempPath(), "solnozo-test-" + Guid.NewGuid().ToString("N"));
+            string log = Path.Combine(Path.GetTempPath(), "solnozo-test-" + Guid.NewGuid().ToString("N") + ".log");
             BaseUrl = "http://127.0.0.1:" + port + "/";
-            var info = new ProcessStartInfo("setsid", string.Format("bash -c 'exec ./start.sh {0} {1} {2} > \"{3}.log\" 2>&1'", app, port, fcgi, RunDir))
+            var info = new ProcessStartInfo("setsid", string.Format("bash -c 'exec ./start.sh {0} {1} {2} > \"{3}\" 2>&1'", app, port, fcgi, log))
             {
                 WorkingDirectory = root,
                 UseShellExecute = false
             };
-            info.EnvironmentVariables["RUN_DIR"] = RunDir;
             if (environment != null)
                 foreach (var pair in environment) info.EnvironmentVariables[pair.Key] = pair.Value;
             process = Process.Start(info);
@@ -48,9 +47,10 @@ namespace Solnozo.Tests
                 }
                 catch (Exception) { }
                 if (DateTime.Now > until || process.HasExited)
-                    throw new Exception("The site did not start: " + File.ReadAllText(RunDir + ".log"));
+                    throw new Exception("The site did not start: " + File.ReadAllText(log));
                 Thread.Sleep(500);
             }
+            RunDir = Regex.Match(File.ReadAllText(log), @"\(run folder (.*)\)").Groups[1].Value;
         }
 
         private static int FreePort()

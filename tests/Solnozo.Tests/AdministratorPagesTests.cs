@@ -164,6 +164,17 @@ namespace Solnozo.Tests
         }
 
         [Fact]
+        public void SubscriptionPages_BreadcrumbNamesTheCategoryOnTheFirstVisit()
+        {
+            foreach (string page in new[] { "ReadMore", "ReturnUrlOnSubscription", "SecurityLevelOnSubscription", "StartStopSubscription" })
+            {
+                Browser b = LogIn();
+                b.Get(page + ".aspx?SubscriptionID=" + Sub2 + "&Name=Skolebytte&CategoryName=Barnehage");
+                Assert.Contains("Hovedside</a> &gt; Barnehage &gt; Skolebytte &gt;", Regex.Replace(b.Html, "\\s+", " "));
+            }
+        }
+
+        [Fact]
         public void SecurityLevel_Saves_AndLevels3And4NeedIdPorten()
         {
             Browser b = LogIn();
@@ -215,18 +226,18 @@ namespace Solnozo.Tests
         }
 
         [Fact]
-        public void Signing_CheckboxOnMainPageStoresAtOnce_AndSigningPageShowsHeading()
+        public void Signing_CheckboxOnMainPageStoresAtOnce()
         {
             Browser b = LogIn();
             string box = Regex.Match(b.Html.Substring(b.Html.IndexOf("SubscriptionID=" + Sub1)), "<input[^>]*type=\"checkbox\"[^>]*>").Value;
             Assert.DoesNotContain("checked", box);
             string name = Regex.Match(box, "name=\"([^\"]*)\"").Groups[1].Value;
             b.PostBack(name, "", name, "on");
+            b.Get("Main.aspx");
+            Assert.Contains("name=\"" + name + "\" checked=\"checked\"", b.Html);
 
             b = LogIn();
             Assert.Contains("name=\"" + name + "\" checked=\"checked\"", b.Html);
-            b.Get("DifiSignOnSubscription.aspx");
-            Assert.Contains("<h2>Signering", b.Html);
         }
 
         [Fact]

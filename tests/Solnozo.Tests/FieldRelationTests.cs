@@ -179,6 +179,20 @@ namespace Solnozo.Tests
         }
 
         [Fact]
+        public void SelectFieldValuesCopiesIntoTheNestedRelationItWasOpenedFrom()
+        {
+            Browser b = Open(T1);
+            b.Get(WebUtility.HtmlDecode(Regex.Match(b.Html, "<a href='([^']*ParentKeyValueID=60000000-0000-0000-0000-000000000001[^']*)'>Rediger</a>").Groups[1].Value));
+            b.Get(WebUtility.HtmlDecode(Regex.Match(b.Html, "lnkUseExisting\" href=\"([^\"]*)\"").Groups[1].Value));
+            b.PostBack(b.Name("ddlTemplate"), "", b.Name("ddlTemplate"), "30000000-0000-0000-0000-000000000002|40000000-0000-0000-0000-000000000002");
+            b.PostBack(b.Name("ddlFieldRelation"), "", b.Name("ddlFieldRelation"), "Skole");
+            b.Post(b.Name("btnImport"));
+            b.Get(b.Url.PathAndQuery);
+            Assert.Contains("Rediger feltverdi for Avdeling (Solsikken barnehage)", b.Html);
+            Assert.Contains("<td>SK1</td><td>Nordby skole</td>", b.Html);
+        }
+
+        [Fact]
         public void XmlImportFetchesValuesAndKeepsSources()
         {
             File.WriteAllText(Path.Combine(site.RunDir, "web", "fr-import.xml"),

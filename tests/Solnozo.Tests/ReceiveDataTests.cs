@@ -214,5 +214,20 @@ Identifikator xpath = //klage
                 Assert.Contains("PROBLEM with Settings.ini", client.GetStringAsync(handler).Result);
             }
         }
+
+        [Fact]
+        public void StartedSiteAnswersAnUnknownKeyNameWithCode600()
+        {
+            string ini = Path.Combine(dir, "site.ini");
+            File.WriteAllText(ini, "[Default]\nSoknader path = " + dir + "/site\n");
+            using (var site = new StartedSite("receive", "DoReceiveInstance.ashx", new Dictionary<string, string> { { "SETTINGS", ini } }))
+            {
+                string envelope = Envelope("FormID=\"Web\" ReferenceNumber=\"KRYPTO\" EncryptionMode=\"1\" EncryptionKey=\"aGVp\" EncryptionKeyName=\"finnesikke\"",
+                    "<web/>", "<ATTACHMENTS><ATTACHMENT FileName=\"a\" FileExtension=\"txt\">aGVp</ATTACHMENT></ATTACHMENTS>");
+                var posted = new HttpClient().PostAsync(site.BaseUrl + "DoReceiveInstance.ashx", new StringContent(envelope)).Result;
+                Assert.Equal(600, (int)posted.StatusCode);
+                Assert.StartsWith("Failed to decrypt file 'a.txt'", posted.ReasonPhrase);
+            }
+        }
     }
 }

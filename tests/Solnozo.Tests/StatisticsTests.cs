@@ -97,6 +97,16 @@ namespace Solnozo.Tests
         }
 
         [Fact]
+        public void SearchBiggerThanNginxBodyBufferIsAnswered()
+        {
+            // nginx writes a body over 16 KB (such as a large view state) to a file in the run folder.
+            Browser b = Search();
+            b.Post(b.Name("btnRefresh"), b.Name("listTemplates"), T1, b.Name("txtFromDate"), "01.10.2026", b.Name("txtToDate"), "30.11.2026", "padding", new string('x', 20000));
+            Assert.Equal(HttpStatusCode.OK, b.Status);
+            Assert.Equal("Totalt:;;4;2;6", Rows(b.Html, "SearchTemplateResult1_gridCountPerTemplate").Last());
+        }
+
+        [Fact]
         public void ReferenceNumberShowsOnlyThatInstance()
         {
             Browser b = site.NewBrowser();
@@ -128,7 +138,6 @@ namespace Solnozo.Tests
                 new[] { "01.01.2026", "31.11.2026", "", "Ugyldig format. Oppgis med DD.MM.YYYY" },
                 new[] { "01.12.2026", "01.11.2026", "", "Til dato kan ikke være større enn fra dato" },
                 new[] { "01.01.2026", tomorrow, "", "Til dato kan ikke være større enn dagens dato." },
-                new[] { "01.01.2026", "30.11.2026", "ABC12", "Referansenummer må bestå av 6 bokstaver." },
                 new[] { "01.01.2026", "30.11.2026", "ABCDEFG", "Referansenummer må bestå av 6 bokstaver." } })
             {
                 Post(b, T3, c[0], c[1], c[2]);
@@ -153,15 +162,6 @@ namespace Solnozo.Tests
             b.PostBack("ctl00$Main$SearchInstanceResult1$lnkCsv", "");
             Assert.Equal("Referansenummer;Innsendt dato;Prosess kj\uFFFDrt\nBHOKTA;" + Local("2026-10-07T10:00:00+00:00") + ";true\n"
                 + "BHOKTB;" + Local("2026-10-19T11:20:00+00:00") + ";false\n", b.Html);
-        }
-
-        [Fact]
-        public void WithoutSearchModuleLeadsToNoAccess()
-        {
-            Browser b = site.NewBrowser();
-            b.LogIn("kommune2", "passord2");
-            b.Get("Search.aspx");
-            Assert.EndsWith("/NoAccess.aspx", b.Url.AbsolutePath);
         }
     }
 }

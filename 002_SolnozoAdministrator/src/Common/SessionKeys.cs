@@ -69,6 +69,12 @@ namespace Solnozo.Administrator.Common
         /// Key for where the integration items are stored as a session variable.
         /// </summary>
         public const string INTEGRATIONITEMS = "__intgitms";
+
+        /// <summary>
+        /// Keys for the column the integration items are sorted by, and whether descending.
+        /// </summary>
+        public const string SORTCOLUMN = "__sortcol";
+        public const string SORTDESCENDING = "__sortdesc";
         #endregion
 
         #region SelectCategoryTemplate keys

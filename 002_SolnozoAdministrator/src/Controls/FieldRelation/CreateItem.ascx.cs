@@ -102,8 +102,6 @@ namespace Solnozo.Administrator.Controls.FieldRelation
             lblInvalidFromDate.ForeColor = System.Drawing.Color.Red;
             lblInvalidToDate.ForeColor = System.Drawing.Color.Red;
 
-            if (SessionData.FieldRelation == null || SessionData.FieldRelation.KeyField == null) return;
-
             Table table = new Table();
             this.Controls.Add(table);
 

@@ -580,7 +580,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation
 				TableCell cellMessage = new TableCell();
 
 				// Kept in a field so the Set...Message methods can reach it; it exists only after
-				// CreateEdit, so messages in View mode are dropped.
+				// CreateEdit; lnkSave_Click adds it to the View row for the "no changes" warning.
 				lblMessage = new Label();
 				lblMessage.Text = String.Empty;
 				

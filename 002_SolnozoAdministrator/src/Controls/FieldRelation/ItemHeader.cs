@@ -7,6 +7,7 @@ using Common.Logging;
 
 using eDocument.Controls.FieldRelations;
 using eDocument.Core;
+using Solnozo.Administrator.Common;
 
 namespace Solnozo.Administrator.Controls.FieldRelation
 {
@@ -25,19 +26,19 @@ namespace Solnozo.Administrator.Controls.FieldRelation
         /// </summary>
         public static string CurrentSortColumn
         {
-            get { return (string)HttpContext.Current.Session["__sortcol"] ?? "keyfieldcaption"; }
-            set { HttpContext.Current.Session["__sortcol"] = value; }
+            get { return (string)HttpContext.Current.Session[SessionKeys.SORTCOLUMN] ?? "keyfieldcaption"; }
+            set { HttpContext.Current.Session[SessionKeys.SORTCOLUMN] = value; }
         }
 
         public static bool CurrentSortOrderIsAsc
         {
-            get { return HttpContext.Current.Session["__sortdesc"] == null; }
+            get { return HttpContext.Current.Session[SessionKeys.SORTDESCENDING] == null; }
             set
             {
                 if (value)
-                    HttpContext.Current.Session.Remove("__sortdesc");
+                    HttpContext.Current.Session.Remove(SessionKeys.SORTDESCENDING);
                 else
-                    HttpContext.Current.Session["__sortdesc"] = true;
+                    HttpContext.Current.Session[SessionKeys.SORTDESCENDING] = true;
             }
         }
 
