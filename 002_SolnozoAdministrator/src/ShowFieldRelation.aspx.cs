@@ -54,17 +54,16 @@ namespace Solnozo.Administrator
 
                     // update navigation link
                     lnkFetchXml.NavigateUrl = "~/FieldRelationFetchXml.aspx?FieldRelationCaption=" + HttpContext.Current.Request.QueryString["FieldRelationCaption"];
+                    lnkUseExisting.NavigateUrl = "~/SelectFieldValues.aspx?FieldRelationCaption=" + HttpContext.Current.Request.QueryString["FieldRelationCaption"];
                     if (!string.IsNullOrEmpty(Request.QueryString["ParentKeyValueID"]))
 					{
 						lnkFetchXml.NavigateUrl += "&ParentKeyValueID=" + Request.QueryString["ParentKeyValueID"];
+						lnkUseExisting.NavigateUrl += "&ParentKeyValueID=" + Request.QueryString["ParentKeyValueID"];
 					}
 					if (!string.IsNullOrEmpty(Request.QueryString["ParentFieldRelationName"]))
 					{
 						lnkFetchXml.NavigateUrl += "&ParentFieldRelationName=" + Request.QueryString["ParentFieldRelationName"];
 					}
-                    lnkUseExisting.NavigateUrl = "~/SelectFieldValues.aspx?FieldRelationCaption=" + HttpContext.Current.Request.QueryString["FieldRelationCaption"];
-					if (!string.IsNullOrEmpty(Request.QueryString["ParentKeyValueID"]))
-						lnkUseExisting.NavigateUrl += "&ParentKeyValueID=" + Request.QueryString["ParentKeyValueID"];
 
 					lblTemplateName.Text = SessionData.eDocumentTemplateName;
 
