@@ -94,7 +94,7 @@ namespace Solnozo.ReceiveData
         {
             Result result = new Result();
 
-            DoReceiveInstance._requests++;
+            System.Threading.Interlocked.Increment(ref DoReceiveInstance._requests);
 
             try
             {
@@ -135,7 +135,7 @@ namespace Solnozo.ReceiveData
             }
             finally
             {
-                DoReceiveInstance._requests--;
+                System.Threading.Interlocked.Decrement(ref DoReceiveInstance._requests);
             }
 
             return result;
@@ -192,11 +192,11 @@ namespace Solnozo.ReceiveData
             response.Write("<br/>");
             response.Write("Last update performed: " + updatePerformed);
             response.Write("<br/>");
-            response.Write("Last update message: " + lastUpdateMessage);
+            response.Write("Last update message: " + HttpUtility.HtmlEncode(lastUpdateMessage));
             response.Write("<br/>");
             response.Write("<br/>");
 
-            response.Write(String.Format("<a href='{0}?update=1'>Update now</a><br/>", HttpContext.Current.Request.Url.AbsoluteUri));
+            response.Write(String.Format("<a href='{0}?update=1'>Update now</a><br/>", HttpUtility.HtmlAttributeEncode(HttpContext.Current.Request.Url.AbsoluteUri)));
 
 
             System.Configuration.Configuration config = WebConfigurationManager.OpenWebConfiguration("~");
@@ -341,7 +341,7 @@ namespace Solnozo.ReceiveData
             , version, v.Major, v.Minor, v.Build, v.Revision
             , updateChecked == DateTime.MinValue ? string.Empty : updateChecked.ToString(new CultureInfo("nb-NO"))
             , updatePerformed == DateTime.MinValue ? string.Empty : updatePerformed.ToString(new CultureInfo("nb-NO"))
-            , lastUpdateMessage, maxRequestLength, executionTimeout, Environment.Version);
+            , System.Security.SecurityElement.Escape(lastUpdateMessage), maxRequestLength, executionTimeout, Environment.Version);
 
           response.ContentType = "text/xml";
           response.Write(xml);

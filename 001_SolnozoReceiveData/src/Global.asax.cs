@@ -20,6 +20,8 @@ namespace Solnozo.ReceiveData
 
         private static readonly ILog log = LogManager.GetLogger("Solnozo.ReceiveData.Global");
 
+        private static Quartz.IScheduler scheduler;
+
 		public Global()
 		{
 			InitializeComponent();
@@ -91,6 +93,7 @@ namespace Solnozo.ReceiveData
             Quartz.IScheduler sched = schedulerFactory.GetScheduler().Result;
             sched.ScheduleJob(job, trigger);
             sched.Start();
+            scheduler = sched;
 
             log.Debug(string.Format("scheduled update job with cron expression '{0}'.", cronExpression));
 		}
@@ -127,6 +130,11 @@ namespace Solnozo.ReceiveData
 
 		protected void Application_End(Object sender, EventArgs e)
 		{
+			// Stops the update scheduler and its threads with the application.
+			if (scheduler != null)
+			{
+				scheduler.Shutdown().Wait();
+			}
 			if (log.IsInfoEnabled)
 			{
 				log.Info("Application ended");

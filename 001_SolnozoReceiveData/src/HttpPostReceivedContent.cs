@@ -209,6 +209,8 @@ namespace Solnozo.ReceiveData
             try
             {
                 this.innerContentXmlDocument = new XmlDocument();
+                // No resolver: a DOCTYPE's external DTD or entities are never fetched.
+                this.innerContentXmlDocument.XmlResolver = null;
                 this.innerContentXmlDocument.Load(stream);
             }
             catch
@@ -408,9 +410,8 @@ namespace Solnozo.ReceiveData
             }
             catch
             {
-                // This handler clears xmlDocument, not attachments; an attachment failure leaves
-                // the loaded form XML unavailable.
-                this.xmlDocument = null;
+                // An attachment failure leaves no attachments from an earlier load.
+                this.attachments = null;
                 throw;
             }
             finally 

@@ -14,12 +14,14 @@ namespace Solnozo.ReceiveData
     {
 
         private static log4net.ILog log = log4net.LogManager.GetLogger(typeof(eDocumentTemplateSettingsFactory).FullName);
-        private IniConfigSource source;
+        // The configuration of the Create call running on this thread; each request thread has its own.
+        [ThreadStatic]
+        private static IniConfigSource source;
         
         /// <summary>
         /// The lazy singleton has no locking, so two concurrent first requests can each construct
-        /// an instance; the factory also keeps per-call configuration in a field, so concurrent
-        /// Create calls share it.
+        /// an instance; the configuration of a Create call is kept per thread, so concurrent
+        /// Create calls don't share it.
         /// </summary>
         private static eDocumentTemplateSettingsFactory _instance;
         public static eDocumentTemplateSettingsFactory Instance
@@ -44,8 +46,8 @@ namespace Solnozo.ReceiveData
         /// </summary>
         public eDocumentTemplateSettings Create(HttpPostReceivedContent receivedContent, IniConfigSource configuration )
         {
-            // Runs before the null check on receivedContent, so a null content still replaces the
-            // shared source first.
+            // Runs before the null check on receivedContent, so a null content still replaces this
+            // thread's source first.
             this.EnsureSourceConfig(configuration);
             
             if (receivedContent == null) { throw new ArgumentNullException("receivedContent"); }
@@ -55,7 +57,7 @@ namespace Solnozo.ReceiveData
             log.Debug("Resolved type = " + soknadType);
 
             //Instantiate and load the søknad's file store settings
-            eDocumentTemplateSettings settings = new eDocumentTemplateSettings(soknadType, this.source);
+            eDocumentTemplateSettings settings = new eDocumentTemplateSettings(soknadType, source);
             // An empty type skips loading, but the settings object is still returned so the goto
             // step and namespaces still apply.
             if (!string.IsNullOrEmpty(soknadType))
@@ -235,9 +237,8 @@ namespace Solnozo.ReceiveData
                         if (matchFound) {
                             throw new DoReceiveException("Unable to resolve unique type for søknad: Several config sections match the same soknad. [" + matchingSectionName + "].[" + matchingXpath + "] and [" + config.Name + "].[" + xpath + "]");
                         }
-                        // The result is the matched node's name, not the config section's name;
-                        // matchingSectionName is kept only for the error message.
-                        matchingSection = node.Name;
+                        // The result is the matching config section's name.
+                        matchingSection = config.Name;
                         matchFound = true;
                         matchingSectionName = config.Name;
                         matchingXpath = xpath;
@@ -283,7 +284,7 @@ namespace Solnozo.ReceiveData
             log.Debug("GetXmlNamespaces() start");
             XmlNamespaceManager nsm = new XmlNamespaceManager(soknad.NameTable);
 
-            if (this.source.Configs["Config"] != null && source.Configs["Config"].Contains("Xml namespaces")) {
+            if (source.Configs["Config"] != null && source.Configs["Config"].Contains("Xml namespaces")) {
                 //String with namespace prefix/value pairs, eg "soap=http://soap.com|foo=bar"
                 string xmlns = source.Configs["Config"].Get("Xml namespaces");
                 if (xmlns != null) {
@@ -318,11 +319,11 @@ namespace Solnozo.ReceiveData
         /// </summary>
         private void EnsureSourceConfig(IniConfigSource configuration) {
             if (configuration == null) {
-                this.source = new IniConfigSource(AppDomain.CurrentDomain.BaseDirectory.ToString() + @"\Settings.ini");
+                source = new IniConfigSource(AppDomain.CurrentDomain.BaseDirectory.ToString() + @"\Settings.ini");
             } else {
-                this.source = configuration;
+                source = configuration;
             }
-            this.source.CaseSensitive = false;
+            source.CaseSensitive = false;
             // Configure aliases
             source.Alias.AddAlias("on", true);
             source.Alias.AddAlias("true", true);

@@ -109,7 +109,7 @@ Soknader path = DIR/klageA
         }
 
         [Fact]
-        public void NodeExistsUsesTheMatchingNodeNameAndRejectsTwoMatchingSections()
+        public void NodeExistsUsesTheMatchingSectionAndRejectsTwoMatchingSections()
         {
             IniConfigSource settings = Settings(@"
 [Config]
@@ -117,17 +117,29 @@ Identifikator mode = Node exists
 [Default]
 Soknader path = DIR/default
 [Tilskudd]
-Identifikator xpath = /tilskudd
+Identifikator xpath = /soknadOmTilskudd
 Soknader path = DIR/tilskudd
 [Klage]
 Identifikator xpath = //klage
 ");
-            Assert.True(Process(Envelope("ReferenceNumber=\"AAAAAA\"", "<tilskudd/>"), settings).IsSuccess);
-            Assert.True(File.Exists(Path.Combine(dir, "tilskudd", "tilskudd_AAAAAA.xml")));
+            Assert.True(Process(Envelope("ReferenceNumber=\"AAAAAA\"", "<soknadOmTilskudd/>"), settings).IsSuccess);
+            Assert.True(File.Exists(Path.Combine(dir, "tilskudd", "Tilskudd_AAAAAA.xml")));
 
-            Result result = Process(Envelope("ReferenceNumber=\"BBBBBB\"", "<tilskudd><klage/></tilskudd>"), settings);
+            Result result = Process(Envelope("ReferenceNumber=\"BBBBBB\"", "<soknadOmTilskudd><klage/></soknadOmTilskudd>"), settings);
             Assert.False(result.IsSuccess);
             Assert.Contains("Several config sections match", result.Exception.Message);
+        }
+
+        [Fact]
+        public void ConcurrentEnvelopesAreFiledWithTheirOwnSettings()
+        {
+            string[] ini = { Path.Combine(dir, "en.ini"), Path.Combine(dir, "to.ini") };
+            File.WriteAllText(ini[0], "[Config]\n[Default]\nSoknader path = " + dir + "/en\n");
+            File.WriteAllText(ini[1], "[Config]\n[Default]\nSoknader path = " + dir + "/to\n");
+            System.Threading.Tasks.Parallel.For(0, 4000, i =>
+                { var r = Process(Envelope("FormID=\"Sak\" ReferenceNumber=\"R" + i + "\"", "<a/>"), new IniConfigSource(ini[i % 2])); Assert.True(r.IsSuccess, r.Exception == null ? "" : r.Exception.ToString()); });
+            for (int i = 0; i < 4000; i++)
+                Assert.True(File.Exists(Path.Combine(dir, i % 2 == 0 ? "en" : "to", "Sak_R" + i + ".xml")), "R" + i);
         }
 
         [Fact]
@@ -209,6 +221,7 @@ Identifikator xpath = //klage
                 Assert.Contains("MaxAllowedContentLength: 104857600 bytes", status);
                 Assert.Contains("Soknader path = ****", status);
                 Assert.Contains("<ok>True</ok>", client.GetStringAsync(handler + "?xml=1").Result);
+                Assert.Contains("?kommune=O&#39;Brien?update=1'>Update now", client.GetStringAsync(handler + "?kommune=O'Brien").Result);
 
                 File.WriteAllText(site.RunDir + "/web/Settings.ini", "[Default]\nSoknader path = relative/path\n");
                 Assert.Contains("PROBLEM with Settings.ini", client.GetStringAsync(handler).Result);
