@@ -26,7 +26,7 @@ namespace Solnozo.Administrator
         {
             if (SessionData.Consumer == null)
             {
-                Response.Redirect("~/LogIn.aspx", false);
+                Response.Redirect("~/LogIn.aspx");
                 return;
             }
 

@@ -61,7 +61,7 @@ namespace Solnozo.Administrator
 				// Check to see if user is logged in
 				if( !SessionData.IsLoggedIn() )
 				{
-					Response.Redirect( "~/LogIn.aspx", false );
+					Response.Redirect( "~/LogIn.aspx" );
 				}
 				else
 				{

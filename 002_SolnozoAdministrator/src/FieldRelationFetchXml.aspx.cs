@@ -47,7 +47,7 @@ namespace Solnozo.Administrator
 				else
 				{
 					lblMessage.Text = string.Empty;
-					lblTemplateName.Text = SessionData.eDocumentTemplateName;
+					lblTemplateName.Text = HttpUtility.HtmlEncode(SessionData.eDocumentTemplateName);
 	
 					SetupCreatePanel();
 					EnsureAdapters(false);

@@ -105,7 +105,7 @@ namespace Solnozo.Administrator {
 					return;
 				}
 				
-				lblTemplateName.Text = TemplateName;									
+				lblTemplateName.Text = HttpUtility.HtmlEncode(TemplateName);									
 
 				SessionData.SubscriptionID = subscriptionID;
 

@@ -26,9 +26,9 @@ namespace Solnozo.Administrator
 
 		protected void Page_Load(object sender, EventArgs e) {
 			if (!SessionData.IsLoggedIn()) {
-				Response.Redirect("~/LogIn.aspx", false);
+				Response.Redirect("~/LogIn.aspx");
 			} else if (!HasSearchModule) {
-				Response.Redirect("~/NoAccess.aspx?module=rapporter", false);
+				Response.Redirect("~/NoAccess.aspx?module=rapporter");
 			}
 
 			SearchTemplateResult1.SearchCriteria = SearchCriteria1;

@@ -73,7 +73,7 @@ namespace Solnozo.Administrator
                         lblMessage.Text = "Ugyldig forespørsel. Ingen abonnementsID i URL'en.";
                         return;
                     }
-                    lblTemplateName.Text = TemplateName;
+                    lblTemplateName.Text = System.Web.HttpUtility.HtmlEncode(TemplateName);
 
                     //We keep track of the subscriptionID and categoryName for later roundtrips
                     SessionData.SubscriptionID = subscriptionID;
@@ -127,6 +127,13 @@ namespace Solnozo.Administrator
         {
             try
             {
+                // Levels 3 and 4 are disabled in the list without ID-porten; a posted 3 or 4 is refused here too.
+                if (!IsIdportenProvided && (ddlSecurityLevel.SelectedValue == "3" || ddlSecurityLevel.SelectedValue == "4"))
+                {
+                    lblMessage.Text = "Sikkerhetsnivå 3 og 4 krever innlogging med ID-porten.";
+                    return;
+                }
+
                 ConsumerService consumerService = new ConsumerService();
                 eDocumentDataSet.SubscriptionRow subscription = consumerService.GetSubscription(GetSubscriptionID());
 

@@ -65,18 +65,18 @@ namespace Solnozo.Administrator
                         {
                             eDocumentDataSet.FieldRelationRow fldrel = (eDocumentDataSet.FieldRelationRow)rows[0];
                             Response.Redirect("~/ShowFieldRelation.aspx?FieldRelationID=" + fldrel.FieldRelationID
-                                + "&FieldRelationCaption=" + fldrel.Caption + "&FieldRelationName=" + fldrel.Name, false);
+                                + "&FieldRelationCaption=" + HttpUtility.UrlEncode(fldrel.Caption) + "&FieldRelationName=" + HttpUtility.UrlEncode(fldrel.Name), false);
                         }
                         else
                         {
                             Breadcrumb.Push("Velg hovedfelt", "~/SelectFieldRelation.aspx?eDocumentTemplateID=" + SessionData.eDocumentTemplateID
-                                + "&SubscriptionID=" + SessionData.SubscriptionID + "&Name=" + SessionData.eDocumentTemplateName);
+                                + "&SubscriptionID=" + SessionData.SubscriptionID + "&Name=" + HttpUtility.UrlEncode(SessionData.eDocumentTemplateName));
                             for (int i = 0; i < rows.Length; i++)
                             {
                                 HyperLink l = new HyperLink();
                                 l.NavigateUrl = "~/ShowFieldRelation.aspx?FieldRelationID=" + ((eDocumentDataSet.FieldRelationRow)rows[i]).FieldRelationID
-                                + "&FieldRelationCaption=" + ((eDocumentDataSet.FieldRelationRow)rows[i]).Caption + "&FieldRelationName=" + ((eDocumentDataSet.FieldRelationRow)rows[i]).Name;
-                                l.Text = ((eDocumentDataSet.FieldRelationRow)rows[i]).Caption;
+                                + "&FieldRelationCaption=" + HttpUtility.UrlEncode(((eDocumentDataSet.FieldRelationRow)rows[i]).Caption) + "&FieldRelationName=" + HttpUtility.UrlEncode(((eDocumentDataSet.FieldRelationRow)rows[i]).Name);
+                                l.Text = HttpUtility.HtmlEncode(((eDocumentDataSet.FieldRelationRow)rows[i]).Caption);
                                 pnlFieldRelations.Controls.Add(l);
                                 pnlFieldRelations.Controls.Add(new LiteralControl("<br />"));
                             }

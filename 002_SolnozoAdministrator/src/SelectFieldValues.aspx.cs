@@ -41,6 +41,11 @@ namespace Solnozo.Administrator
         {
             Breadcrumb.Push("Hent eksisterende verdier", this.Request.Url.OriginalString);
             
+            if (!SessionData.IsLoggedIn())
+            {
+                Response.Redirect("~/LogIn.aspx");
+            }
+
             if (!IsPostBack)
             {
                 PopulateTemplateDdl();
@@ -167,6 +172,7 @@ namespace Solnozo.Administrator
             }
             else
             {
+                ddlFieldRelation.Enabled = true;
                 PopulateFieldRelationDdl();
             }
         }

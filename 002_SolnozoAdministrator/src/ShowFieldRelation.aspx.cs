@@ -53,8 +53,8 @@ namespace Solnozo.Administrator
 					lblMessage.Text = string.Empty;
 
                     // update navigation link
-                    lnkFetchXml.NavigateUrl = "~/FieldRelationFetchXml.aspx?FieldRelationCaption=" + HttpContext.Current.Request.QueryString["FieldRelationCaption"];
-                    lnkUseExisting.NavigateUrl = "~/SelectFieldValues.aspx?FieldRelationCaption=" + HttpContext.Current.Request.QueryString["FieldRelationCaption"];
+                    lnkFetchXml.NavigateUrl = "~/FieldRelationFetchXml.aspx?FieldRelationCaption=" + HttpUtility.UrlEncode(HttpContext.Current.Request.QueryString["FieldRelationCaption"]);
+                    lnkUseExisting.NavigateUrl = "~/SelectFieldValues.aspx?FieldRelationCaption=" + HttpUtility.UrlEncode(HttpContext.Current.Request.QueryString["FieldRelationCaption"]);
                     if (!string.IsNullOrEmpty(Request.QueryString["ParentKeyValueID"]))
 					{
 						lnkFetchXml.NavigateUrl += "&ParentKeyValueID=" + Request.QueryString["ParentKeyValueID"];
@@ -62,10 +62,10 @@ namespace Solnozo.Administrator
 					}
 					if (!string.IsNullOrEmpty(Request.QueryString["ParentFieldRelationName"]))
 					{
-						lnkFetchXml.NavigateUrl += "&ParentFieldRelationName=" + Request.QueryString["ParentFieldRelationName"];
+						lnkFetchXml.NavigateUrl += "&ParentFieldRelationName=" + HttpUtility.UrlEncode(Request.QueryString["ParentFieldRelationName"]);
 					}
 
-					lblTemplateName.Text = SessionData.eDocumentTemplateName;
+					lblTemplateName.Text = HttpUtility.HtmlEncode(SessionData.eDocumentTemplateName);
 
 					if (EnsureFieldRelation())
 					{
@@ -80,7 +80,7 @@ namespace Solnozo.Administrator
 			}
 			catch (Exception ex)
 			{
-                log.Error($"[ERR1=D100] [ERR2=22016] [ERR3=33000] [Username = " + SessionData.Consumer.Username + "], FieldRelationID =  " + Request.QueryString["FieldRelationID"] + ex.Message, ex);
+                log.Error($"[ERR1=D100] [ERR2=22016] [ERR3=33000] [Username = " + SessionData.Consumer?.Username + "], FieldRelationID =  " + Request.QueryString["FieldRelationID"] + ex.Message, ex);
                 lblMessage.Text = "En feil oppstod. Vennligst forsøk igjen senere.";
             }
 		}

@@ -64,7 +64,7 @@ namespace Solnozo.Administrator
 						lblMessage.Text = "Ugyldig forespørsel. Ingen abonnementsID i URL'en.";
 						return;
 					}
-					lblTemplateName.Text = TemplateName;
+					lblTemplateName.Text = System.Web.HttpUtility.HtmlEncode(TemplateName);
 				    
                     SessionData.SubscriptionID = subscriptionID;
 

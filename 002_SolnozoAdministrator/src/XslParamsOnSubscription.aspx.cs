@@ -107,7 +107,7 @@ namespace Solnozo.Administrator
             {
                 _lblMessage.Text = message;
                 _lblMessage.ForeColor = System.Drawing.Color.Red;
-                _log.ErrorFormat(message);
+                _log.Error(message);
             }
         }
 
@@ -190,7 +190,9 @@ namespace Solnozo.Administrator
                     rfv.Text = "*";
                     if (_list != null)
                         rfv.InitialValue = EmptyListItem;
-                    c.Controls.Add(rfv);
+                    // A CheckBoxList can't be validated by a RequiredFieldValidator.
+                    if (!(_list is CheckBoxList))
+                        c.Controls.Add(rfv);
                 }
 
                 c = new TableCell();

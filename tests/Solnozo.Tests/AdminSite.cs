@@ -96,6 +96,8 @@ namespace Solnozo.Tests
         public Uri Url { get; private set; }
         public HttpStatusCode Status { get; private set; }
         public string ContentType { get; private set; }
+        private string previousHtml;
+        private Uri previousUrl;
 
         public Browser(string baseUrl)
         {
@@ -147,8 +149,17 @@ namespace Solnozo.Tests
             return Send(request);
         }
 
+        /// <summary>Shows the page before the last request again, as the browser's back button does.</summary>
+        public void Back()
+        {
+            Html = previousHtml;
+            Url = previousUrl;
+        }
+
         private string Send(HttpRequestMessage request)
         {
+            previousHtml = Html;
+            previousUrl = Url;
             HttpResponseMessage response = client.SendAsync(request).Result;
             Status = response.StatusCode;
             Url = response.RequestMessage.RequestUri;

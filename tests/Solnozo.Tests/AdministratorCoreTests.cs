@@ -98,6 +98,10 @@ namespace Solnozo.Tests
             b.Get("Search.aspx");
             Assert.EndsWith("/NoAccess.aspx", b.Url.AbsolutePath);
             Assert.Contains("Du har ikke tilgang", b.Html);
+
+            b = site.NewBrowser();
+            b.Get("Search.aspx");
+            Assert.EndsWith("/LogIn.aspx", b.Url.AbsolutePath);
         }
 
         [Fact]
@@ -115,7 +119,7 @@ namespace Solnozo.Tests
             // A page that pushes its crumb on every load keeps one.
             b.Get("SelectFieldRelation.aspx?eDocumentTemplateID=30000000-0000-0000-0000-000000000001&SubscriptionID=40000000-0000-0000-0000-000000000001&Name=Barnehageplass&CategoryName=Barnehage");
             b.Get(b.Url.PathAndQuery.TrimStart('/'));
-            Assert.Equal("<a href=\"/Main.aspx\">Hovedside</a> &gt; Barnehage &gt; Barnehageplass &gt; Rediger feltverdi for Barnehage", Breadcrumb(b));
+            Assert.Equal("<a href=\"/Main.aspx\">Hovedside</a> &gt; Barnehage &gt; Barnehageplass &gt; Rediger feltverdi for Barnehage &amp; SFO", Breadcrumb(b));
 
             b.Get("Main.aspx");
             Assert.Equal("<a href=\"/Main.aspx\">Hovedside</a>", Breadcrumb(b));

@@ -17,6 +17,7 @@ namespace Solnozo.Tests
         private const string Sub1 = "40000000-0000-0000-0000-000000000001";
         private const string Sub2 = "40000000-0000-0000-0000-000000000002";
         private const string Sub3 = "40000000-0000-0000-0000-000000000003";
+        private const string Sub4 = "40000000-0000-0000-0000-000000000004";
         private readonly AdminSite site;
 
         public AdministratorPagesTests(AdminSite site)
@@ -86,6 +87,15 @@ namespace Solnozo.Tests
             b.PostBack(Target(b.Html, "Lenke P5 endret", "Slett"), "");
             b.Get(page);
             Assert.DoesNotContain("Lenke P5", b.Html);
+            Assert.Contains("Opptaksregler", b.Html);
+
+            // Logged out in between: the delete leads to the login page and deletes nothing.
+            b.Get("LogOut.aspx");
+            b.Back();
+            b.PostBack(Target(b.Html, "Opptaksregler", "Slett"), "");
+            Assert.EndsWith("/LogIn.aspx", b.Url.AbsolutePath);
+            b = LogIn();
+            b.Get(page);
             Assert.Contains("Opptaksregler", b.Html);
         }
 
@@ -164,13 +174,14 @@ namespace Solnozo.Tests
         }
 
         [Fact]
-        public void SubscriptionPages_BreadcrumbNamesTheCategoryOnTheFirstVisit()
+        public void SubscriptionPages_NameTheCategoryAndTemplateOnTheFirstVisit()
         {
             foreach (string page in new[] { "ReadMore", "ReturnUrlOnSubscription", "SecurityLevelOnSubscription", "StartStopSubscription" })
             {
                 Browser b = LogIn();
-                b.Get(page + ".aspx?SubscriptionID=" + Sub2 + "&Name=Skolebytte&CategoryName=Barnehage");
-                Assert.Contains("Hovedside</a> &gt; Barnehage &gt; Skolebytte &gt;", Regex.Replace(b.Html, "\\s+", " "));
+                b.Get(page + ".aspx?SubscriptionID=" + Sub2 + "&Name=Skolebytte+%3C+10&CategoryName=Barnehage");
+                Assert.Contains("Hovedside</a> &gt; Barnehage &gt; Skolebytte &lt; 10 &gt;", Regex.Replace(b.Html, "\\s+", " "));
+                Assert.Contains(">Skolebytte &lt; 10</span>", b.Html);
             }
         }
 
@@ -188,11 +199,16 @@ namespace Solnozo.Tests
             Assert.Contains("<option selected=\"selected\" value=\"4\">", b.Html);
             b.PostBack(M + "lnkBtnSave", "", b.Name("ddlSecurityLevel"), "0");
 
-            b = LogIn("kommune2", "passord2");
+            b = LogIn("kommune3", "passord3");
+            page = "SecurityLevelOnSubscription.aspx?SubscriptionID=" + Sub4 + "&Name=Bygg&CategoryName=Bygg";
             b.Get(page);
             Assert.Contains("<option value=\"3\" disabled=\"disabled\">", b.Html);
             Assert.Contains("<option value=\"4\" disabled=\"disabled\">", b.Html);
             Assert.Contains("<option value=\"2\">", b.Html);
+            b.PostBack(M + "lnkBtnSave", "", b.Name("ddlSecurityLevel"), "4");
+            Assert.Contains("Sikkerhetsnivå 3 og 4 krever innlogging med ID-porten.", b.Html);
+            b.Get(page);
+            Assert.Contains("<option selected=\"selected\" value=\"0\">", b.Html);
         }
 
         [Fact]
@@ -247,6 +263,7 @@ namespace Solnozo.Tests
             string page = "XslParamsOnSubscription.aspx?SubscriptionID=" + Sub1 + "&Name=Barnehage";
             b.Get(page);
             Assert.Contains("Kommunenavn *", b.Html);
+            Assert.Contains("Krev vedlegg *", b.Html);
             Assert.Contains("Høyst tre sifre", b.Html);
             Assert.Contains("type=\"checkbox\" name=\"" + b.Name("vis_logo$0") + "\" checked=\"checked\"", b.Html);
             Assert.Contains("<option selected=\"selected\" value=\"nb\">", b.Html);
@@ -290,6 +307,12 @@ namespace Solnozo.Tests
             Assert.Equal("P5-123", Value(b, "txtMerchantId"));
             Assert.Equal("nøkkel-p5", Value(b, "txtHmacNøkkel"));
             Assert.Contains("tema=blaa", File.ReadAllText(site.DataFile));
+
+            // Logged out in between: the save leads to the login page.
+            b.Get("LogOut.aspx");
+            b.Back();
+            b.Post(b.Name("btnSave"));
+            Assert.EndsWith("/LogIn.aspx", b.Url.AbsolutePath);
         }
 
         [Fact]

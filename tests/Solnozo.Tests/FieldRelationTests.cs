@@ -67,11 +67,13 @@ namespace Solnozo.Tests
             Assert.Contains("ShowFieldRelation.aspx", b.Url.AbsolutePath);
             Assert.Contains("FieldRelationName=Barnehage", b.Url.Query);
             Assert.Contains("Solsikken barnehage", b.Html);
+            Assert.Contains("Rediger feltverdi for Barnehage &amp; SFO", b.Html);
 
             b.Get(T2);
             Assert.EndsWith("/SelectFieldRelation.aspx", b.Url.AbsolutePath);
             Assert.Contains(">Skole</a>", b.Html);
-            Assert.Contains(">Fritidsordning</a>", b.Html);
+            b.Get(WebUtility.HtmlDecode(Regex.Match(b.Html, "href=\"([^\"]*)\">SFO &amp; AKS</a>").Groups[1].Value));
+            Assert.Contains("Rediger feltverdi for SFO &amp; AKS", b.Html);
 
             b.Get("SelectFieldRelation.aspx?eDocumentTemplateID=30000000-0000-0000-0000-000000000003&SubscriptionID=40000000-0000-0000-0000-000000000003&Name=Byggesoknad");
             Assert.Contains("Ingen felter å redigere", b.Html);
@@ -157,7 +159,7 @@ namespace Solnozo.Tests
             b.Get(WebUtility.HtmlDecode(link));
             Assert.Contains("<td>AV1</td><td>Sm&#229;barn</td><td>0-3</td>", b.Html);
             Assert.Contains("Rediger feltverdi for Avdeling (Solsikken barnehage)", b.Html);
-            string back = Regex.Match(b.Html, "<a href=\"([^\"]*)\">Rediger feltverdi for Barnehage</a>").Groups[1].Value;
+            string back = Regex.Match(b.Html, "<a href=\"([^\"]*)\">Rediger feltverdi for Barnehage &amp; SFO</a>").Groups[1].Value;
             b.Get(WebUtility.HtmlDecode(back));
             Assert.Contains("FieldRelationName=Barnehage", b.Url.Query);
             Assert.Contains(">BH001<", b.Html);
@@ -170,6 +172,9 @@ namespace Solnozo.Tests
             b.Get("ShowFieldRelation.aspx?FieldRelationID=50000000-0000-0000-0000-000000000004&FieldRelationCaption=Fritidsordning&FieldRelationName=Fritidsordning");
             b.Get("SelectFieldValues.aspx?FieldRelationCaption=Fritidsordning");
             b.PostBack(b.Name("ddlTemplate"), "", b.Name("ddlTemplate"), "30000000-0000-0000-0000-000000000001|40000000-0000-0000-0000-000000000001");
+            b.PostBack(b.Name("ddlTemplate"), "", b.Name("ddlTemplate"), "");
+            b.PostBack(b.Name("ddlTemplate"), "", b.Name("ddlTemplate"), "30000000-0000-0000-0000-000000000001|40000000-0000-0000-0000-000000000001");
+            Assert.DoesNotContain("aspNetDisabled", Regex.Match(b.Html, "<select[^>]*ddlFieldRelation[^>]*>").Value);
             b.PostBack(b.Name("ddlFieldRelation"), "", b.Name("ddlFieldRelation"), "Barnehage");
             Assert.Contains(">Solsikken barnehage<", b.Html);
             b.Post(b.Name("btnImport"));
@@ -198,8 +203,12 @@ namespace Solnozo.Tests
             File.WriteAllText(Path.Combine(site.RunDir, "web", "fr-import.xml"),
                 "<barnehager><barnehage id='XT1'><navn>Xml en</navn><adresse>Xvei 1</adresse></barnehage>" +
                 "<barnehage id='XT2'><navn>Xml to</navn><adresse>Xvei 2</adresse></barnehage></barnehager>");
+            File.WriteAllText(Path.Combine(site.RunDir, "web", "fr-import-ns.xml"),
+                "<b:barnehager xmlns:b='urn:barnehager'><b:barnehage id='XN1'><b:navn>Xml ns</b:navn><b:adresse>Nsvei 1</b:adresse></b:barnehage></b:barnehager>");
             Browser b = Open(T1);
             b.Get("FieldRelationFetchXml.aspx?FieldRelationCaption=Barnehage");
+            // The stored source lacks Adresse: its Telefon XPath stands in the Telefon column.
+            Assert.Contains("<td>Barnehageregister</td><td>/barnehager/barnehage</td><td>@id</td><td>navn</td><td></td><td>telefon</td><td>http://register.example/barnehager.xml</td>", b.Html);
             string import = Target(b, "[Hent verdier fra XML dokument]"), save = Target(b, "[Lagre XML dokument som kilde]");
             System.Func<string, string, string, string[]> form = (name, url, item) => new[] {
                 b.Name("adaptername"), name, b.Name("xmlsource"), url, b.Name("xpathitem"), item,
@@ -207,6 +216,11 @@ namespace Solnozo.Tests
 
             b.PostBack(import, "", form("Testkilde", site.BaseUrl + "finnes-ikke.xml", "/barnehager/barnehage"));
             Assert.Contains("Kunne ikke åpne XML dokument", b.Html);
+            b.PostBack(import, "", form("Testkilde", Path.Combine(site.RunDir, "web", "fr-import.xml"), "/barnehager/barnehage"));
+            Assert.Contains("Kunne ikke åpne XML dokument", b.Html);
+            b.PostBack(import, "", form("Testkilde", site.BaseUrl + "fr-import-ns.xml", "/b:barnehager/b:barnehage").Concat(new[] {
+                b.Name("xmlnamespaces"), "b=urn:barnehager", b.Name("xpathkeyfieldcaption"), "b:navn", b.Name("Adresse"), "b:adresse" }).ToArray());
+            Assert.Contains("Importerte 1 objekter.", b.Html);
             b.PostBack(import, "", form("Testkilde", site.BaseUrl + "fr-import.xml", "/ingen/ting"));
             Assert.Contains("Ingen noder i dokumentet tilsvarer dette uttrykket", b.Html);
             b.PostBack(import, "", form("Testkilde", site.BaseUrl + "fr-import.xml", "/barnehager/barnehage"));

@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Collections.Generic;
@@ -183,11 +184,9 @@ namespace Solnozo.Administrator.Controls
                 TableCell readMore = new TableCell();
                 HtmlAnchor lnkReadMore = new HtmlAnchor();
                 lnkReadMore.InnerText = "Les mer";
-                // Name and CategoryName are concatenated without URL encoding, so '&', '#' or
-                // spaces in them change the query string the target page receives.
                 lnkReadMore.HRef = "~/ReadMore.aspx?eDocumentTemplateID=" +
                     _subscribedTemplate.eDocumentTemplateID + "&SubscriptionID=" + _subscribedTemplate.SubscriptionID +
-                    "&Name=" + _subscribedTemplate.Name + "&CategoryName=" + _category.Name;
+                    "&Name=" + HttpUtility.UrlEncode(_subscribedTemplate.Name) + "&CategoryName=" + HttpUtility.UrlEncode(_category.Name);
                 readMore.Controls.Add(lnkReadMore);
                 readMore.Width = Unit.Percentage(8);
                 Cells.Add(readMore);
@@ -198,7 +197,7 @@ namespace Solnozo.Administrator.Controls
                 lnkReturnUrl.InnerText = "Retur-Url";
                 lnkReturnUrl.HRef = "~/ReturnUrlOnSubscription.aspx?eDocumentTemplateID=" +
                     _subscribedTemplate.eDocumentTemplateID + "&SubscriptionID=" + _subscribedTemplate.SubscriptionID +
-                    "&Name=" + _subscribedTemplate.Name + "&CategoryName=" + _category.Name;
+                    "&Name=" + HttpUtility.UrlEncode(_subscribedTemplate.Name) + "&CategoryName=" + HttpUtility.UrlEncode(_category.Name);
                 returnUrls.Controls.Add(lnkReturnUrl);
                 returnUrls.Width = Unit.Percentage(8);
                 Cells.Add(returnUrls);
@@ -209,7 +208,7 @@ namespace Solnozo.Administrator.Controls
                 lnkSecurityLevel.InnerText = "Sikkerhetsnivå";
                 lnkSecurityLevel.HRef = "~/SecurityLevelOnSubscription.aspx?eDocumentTemplateID=" +
                     _subscribedTemplate.eDocumentTemplateID + "&SubscriptionID=" + _subscribedTemplate.SubscriptionID +
-                    "&Name=" + _subscribedTemplate.Name + "&CategoryName=" + _category.Name;
+                    "&Name=" + HttpUtility.UrlEncode(_subscribedTemplate.Name) + "&CategoryName=" + HttpUtility.UrlEncode(_category.Name);
                 securityLevels.Controls.Add(lnkSecurityLevel);
                 securityLevels.Width = Unit.Percentage(8);
                 Cells.Add(securityLevels);
@@ -243,7 +242,7 @@ namespace Solnozo.Administrator.Controls
                 HtmlAnchor lnkSelectXslParams = new HtmlAnchor();
                 lnkSelectXslParams.InnerText = "Parametre";
                 lnkSelectXslParams.HRef = "~/XslParamsOnSubscription.aspx?SubscriptionID=" +
-                    _subscribedTemplate.SubscriptionID + "&Name=" + _subscribedTemplate.Name;
+                    _subscribedTemplate.SubscriptionID + "&Name=" + HttpUtility.UrlEncode(_subscribedTemplate.Name);
                 lnkParams.Controls.Add(lnkSelectXslParams);
                 lnkParams.Width = Unit.Percentage(8);
                 Cells.Add(lnkParams);
@@ -257,7 +256,7 @@ namespace Solnozo.Administrator.Controls
                     aUseFieldRelation.InnerText = "Feltverdi";
                     aUseFieldRelation.HRef = "~/SelectFieldRelation.aspx?eDocumentTemplateID=" +
                         _subscribedTemplate.eDocumentTemplateID + "&SubscriptionID=" + _subscribedTemplate.SubscriptionID +
-                        "&Name=" + _subscribedTemplate.Name + "&CategoryName=" + _category.Name;
+                        "&Name=" + HttpUtility.UrlEncode(_subscribedTemplate.Name) + "&CategoryName=" + HttpUtility.UrlEncode(_category.Name);
                     lnkUseFieldRelation.Controls.Add(aUseFieldRelation);
                 }
 
@@ -270,7 +269,7 @@ namespace Solnozo.Administrator.Controls
                 lnkStartStopSubscription.InnerText = "Dato";
                 lnkStartStopSubscription.HRef = "~/StartStopSubscription.aspx?eDocumentTemplateID=" +
                     _subscribedTemplate.eDocumentTemplateID + "&SubscriptionID=" + _subscribedTemplate.SubscriptionID +
-                    "&Name=" + _subscribedTemplate.Name + "&CategoryName=" + _category.Name;
+                    "&Name=" + HttpUtility.UrlEncode(_subscribedTemplate.Name) + "&CategoryName=" + HttpUtility.UrlEncode(_category.Name);
                 lnkStartStop.Controls.Add(lnkStartStopSubscription);
                 lnkStartStop.Width = Unit.Percentage(8);
                 Cells.Add(lnkStartStop);

@@ -890,10 +890,9 @@ namespace Solnozo.Administrator.Controls.FieldRelation
 								{
 									try 
 									{
-                                        // The typed text is compared with the stored string, which
-                                        // may be in another format, so opening and saving an
-                                        // unchanged date can still count as a change.
-                                        if (editedIntegrationItem.KeyValue.StartDate != tb.Text)
+                                        // The typed date is compared with the stored one as dates, since
+                                        // the stored string may be in another format.
+                                        if (Convert.ToDateTime(tb.Text) != Convert.ToDateTime(editedIntegrationItem.KeyValue.StartDate))
 										{
 											log.Debug("FromDate changed");
 											itemChanged = true;
@@ -921,7 +920,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation
 								{
 									try 
 									{
-                                        if (editedIntegrationItem.KeyValue.EndDate != tb.Text)
+                                        if (Convert.ToDateTime(tb.Text) != Convert.ToDateTime(editedIntegrationItem.KeyValue.EndDate))
 										{
 											log.Debug("ToDate changed");
 											itemChanged = true;

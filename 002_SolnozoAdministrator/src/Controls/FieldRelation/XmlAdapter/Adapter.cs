@@ -112,7 +112,8 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
         /// Maps a dependent XPath to its cell position so values line up under the header columns.
         /// The base 4 counts the name, item XPath, key value and key caption cells, plus one when a
         /// parent relation adds its column. Example: with a parent relation and a match at
-        /// dependent field 1, the index is 4 + 1 + 1 = 6. Names are compared case-sensitively.
+        /// dependent field 1, the index is 4 + 1 + 1 = 6. Dependent fields that are field relations
+        /// have no column and are not counted. Names are compared case-sensitively.
         /// Returns -1 when no field matches.
         /// </summary>
         private int GetIndexOfDependentValue(DependentXPath dependentValue)
@@ -134,8 +135,10 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
                         {
                             if (string.Compare(((INameable)((FieldWrapper)SessionData.FieldRelation.DependentFields[i]).Field).Name, dependentValue.Name, false) == 0)
                             {
-                                return i + index;
+                                return index;
                             }
+                            if (!(((FieldWrapper)SessionData.FieldRelation.DependentFields[i]).Field is eDocument.Controls.FieldRelations.FieldRelation))
+                                index++;
                         }
                     }
                 }
@@ -222,10 +225,10 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
                 // Dependent HcFields
                 if (this._innerAdapter.DependentXPath != null && this._innerAdapter.DependentXPath.Length != 0)
                 {
-                    // Create cells
-                    for (int i = 0; i < this._innerAdapter.DependentXPath.Length; i++)
+                    // Create cells, one per dependent column of the header
+                    for (int i = 0; i < SessionData.FieldRelation.DependentFields.Count; i++)
                     {
-                        if (this._innerAdapter.DependentXPath[i] != null)
+                        if (SessionData.FieldRelation.DependentFields[i] != null && !(((FieldWrapper)SessionData.FieldRelation.DependentFields[i]).Field is eDocument.Controls.FieldRelations.FieldRelation))
                         {
                             tc = new TableCell();
                             this.Cells.Add(tc);
@@ -241,8 +244,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
                             if (index != -1)
                             {
                                 // The index comes from the session's dependent field order, not
-                                // this adapter's array order. It only lines up when the empty
-                                // cells created above reach that position.
+                                // this adapter's array order; the cells above are made in that order.
                                 tc = this.Cells[index];
                                 tc.Text = HttpUtility.HtmlEncode(this._innerAdapter.DependentXPath[i].XPath);
                             }
@@ -268,9 +270,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
 
                 // Delete button
                 ImageButton lnk = new ImageButton();
-                // The delete button is wired to both Command and Click, and each handler sends its
-                // own delete request.
-                lnk.Command += new CommandEventHandler(lnkDelete_Command);
+                // Only Click is wired, so one click sends one delete request.
                 lnk.Click += new ImageClickEventHandler(lnkDelete_Click);
                 lnk.ToolTip = "Slett";
                 lnk.AlternateText = "Slett";
@@ -363,10 +363,10 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
                 // Dependent HcFields
                 if (this._innerAdapter.DependentXPath != null && this._innerAdapter.DependentXPath.Length != 0)
                 {
-                    // Create cells
-                    for (int i = 0; i < this._innerAdapter.DependentXPath.Length; i++)
+                    // Create cells, one per dependent column of the header
+                    for (int i = 0; i < SessionData.FieldRelation.DependentFields.Count; i++)
                     {
-                        if (this._innerAdapter.DependentXPath[i] != null)
+                        if (SessionData.FieldRelation.DependentFields[i] != null && !(((FieldWrapper)SessionData.FieldRelation.DependentFields[i]).Field is eDocument.Controls.FieldRelations.FieldRelation))
                         {
                             tc = new TableCell();
                             this.Cells.Add(tc);
@@ -660,7 +660,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
         }
 
         /// <summary>
-        /// Same behaviour as lnkDelete_Click. Both handlers fire for one click.
+        /// Same behaviour as lnkDelete_Click, which is the handler the delete button is wired to.
         /// </summary>
         private void lnkDelete_Command(object sender, CommandEventArgs e)
         {

@@ -88,9 +88,8 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
                             for (int i = 0; i < SessionData.FieldRelation.DependentFields.Count; i++)
                             {
                                 // Dependent fields that are themselves field relations get no
-                                // header column. GetIndexOfDependentValue still counts them, so
-                                // columns after such a field shift.
-                                if (((FieldWrapper)SessionData.FieldRelation.DependentFields[i]).Field is eDocument.Controls.FieldRelations.FieldRelation)
+                                // header column; Adapter leaves them out of its cells too.
+                                if (SessionData.FieldRelation.DependentFields[i] != null && ((FieldWrapper)SessionData.FieldRelation.DependentFields[i]).Field is eDocument.Controls.FieldRelations.FieldRelation)
                                     continue;
 
                                 if (SessionData.FieldRelation.DependentFields[i] != null)

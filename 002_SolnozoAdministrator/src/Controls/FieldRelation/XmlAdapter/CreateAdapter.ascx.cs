@@ -389,16 +389,21 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
 					log.Debug("Creating a navigator for the document.");
 					XPathNavigator navigator = doc.CreateNavigator();
 
+					// The prefixes of the namespace box ("prefix=uri,prefix=uri") for the XPath expressions below.
+					XmlNamespaceManager namespaces = new XmlNamespaceManager(navigator.NameTable);
+					foreach (string ns in adapter.XmlNamespaces.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+						namespaces.AddNamespace(ns.Substring(0, ns.IndexOf('=')).Trim(), ns.Substring(ns.IndexOf('=') + 1).Trim());
+
 					log.Debug("Creating an iterator from the navigator.");
-					XPathNodeIterator iterator = navigator.Select(adapter.XPathItem);
+					XPathNodeIterator iterator = navigator.Select(adapter.XPathItem, namespaces);
 
 					log.Debug("Iterating items in the iterator.");
 					while (iterator.MoveNext())
 					{
 						IntegrationItem i = new IntegrationItem();
 
-						XPathNodeIterator keyFieldValue = iterator.Current.Select(adapter.XPathKeyFieldValue);
-						XPathNodeIterator keyFieldCaption = iterator.Current.Select(adapter.XPathKeyFieldCaption);
+						XPathNodeIterator keyFieldValue = iterator.Current.Select(adapter.XPathKeyFieldValue, namespaces);
+						XPathNodeIterator keyFieldCaption = iterator.Current.Select(adapter.XPathKeyFieldCaption, namespaces);
 						while (keyFieldValue.MoveNext() && keyFieldCaption.MoveNext())
 						{
 							i.KeyValue = new KeyValue();
@@ -441,7 +446,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
 								i.DependentValue = new DependentValue[ds.XmlIntegrationDependentFieldValue.Count];
 								for (int x = 0; x < ds.XmlIntegrationDependentFieldValue.Count; x++)
 								{
-									XPathNodeIterator value = iterator.Current.Select(ds.XmlIntegrationDependentFieldValue[x].FieldValue);
+									XPathNodeIterator value = iterator.Current.Select(ds.XmlIntegrationDependentFieldValue[x].FieldValue, namespaces);
 
 									while (value.MoveNext())
 									{
@@ -572,6 +577,10 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
 				doc.XmlResolver = null;
 				XmlReaderSettings settings = new XmlReaderSettings();
 				settings.DtdProcessing = DtdProcessing.Ignore;
+				// Only a web address is fetched, never a local file or another scheme.
+				Uri source = new Uri(adapter.XmlSource);
+				if (source.Scheme != Uri.UriSchemeHttp && source.Scheme != Uri.UriSchemeHttps)
+					throw new ArgumentException("The XML source must be an http or https URL: " + adapter.XmlSource);
 				using (XmlReader reader = XmlReader.Create(adapter.XmlSource, settings))
 				{
 					doc.Load(reader);
