@@ -78,7 +78,8 @@ namespace Solnozo.Administrator
 					log.Debug("Page_Load() end");
 				}
 			}
-			catch( Exception exc )
+			// The redirect's ThreadAbortException ends the request; it is not caught here.
+			catch( Exception exc ) when ( !(exc is System.Threading.ThreadAbortException) )
 			{
 				log.Warn("[ERR1=D100] [ERR2=22006] [ERR3=33000] " + exc.Message, exc);
 				lblMessage.Text = "En feil oppstod. Vennligst prøv igjen senere.";
