@@ -50,7 +50,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
                         // Item XPath
                         th = new TableHeaderCell();
                         lbl = new Label();
-                        lbl.Text = "XPath " + ((eDocument.Controls.Field)SessionData.FieldRelation).Caption;
+                        lbl.Text = "XPath " + System.Web.HttpUtility.HtmlEncode(((eDocument.Controls.Field)SessionData.FieldRelation).Caption);
                         th.Controls.Add(lbl);
                         th.VerticalAlign = VerticalAlign.Middle;
                         this.Cells.Add(th);

@@ -151,7 +151,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
 						this._controls.Add(txtXmlUrl);
 
 						Label lblXPathItem = new Label();
-						lblXPathItem.Text = "XPath " + SessionData.FieldRelation.Caption;
+						lblXPathItem.Text = "XPath " + HttpUtility.HtmlEncode(SessionData.FieldRelation.Caption);
 
 						TextBox txtXPathItem = new TextBox();
 						txtXPathItem.ID = "xpathitem";
