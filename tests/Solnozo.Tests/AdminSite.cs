@@ -53,13 +53,27 @@ namespace Solnozo.Tests
             RunDir = Regex.Match(File.ReadAllText(log), @"\(run folder (.*)\)").Groups[1].Value;
         }
 
+        private static readonly Random random = new Random();
+
+        /// <summary>
+        /// A free port below Linux's ephemeral range (32768 and up), so that no outgoing connection
+        /// takes it as its source port before the site binds it.
+        /// </summary>
         private static int FreePort()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
+            while (true)
+            {
+                int port;
+                lock (random) port = random.Next(20000, 32000);
+                try
+                {
+                    var listener = new TcpListener(IPAddress.Loopback, port);
+                    listener.Start();
+                    listener.Stop();
+                    return port;
+                }
+                catch (SocketException) { }
+            }
         }
 
         public void Dispose()
