@@ -137,7 +137,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
                             {
                                 return index;
                             }
-                            if (!(((FieldWrapper)SessionData.FieldRelation.DependentFields[i]).Field is eDocument.Controls.FieldRelations.FieldRelation))
+                            if (AdapterHeader.HasColumn(i))
                                 index++;
                         }
                     }
@@ -228,7 +228,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
                     // Create cells, one per dependent column of the header
                     for (int i = 0; i < SessionData.FieldRelation.DependentFields.Count; i++)
                     {
-                        if (SessionData.FieldRelation.DependentFields[i] != null && !(((FieldWrapper)SessionData.FieldRelation.DependentFields[i]).Field is eDocument.Controls.FieldRelations.FieldRelation))
+                        if (AdapterHeader.HasColumn(i))
                         {
                             tc = new TableCell();
                             this.Cells.Add(tc);
@@ -366,7 +366,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
                     // Create cells, one per dependent column of the header
                     for (int i = 0; i < SessionData.FieldRelation.DependentFields.Count; i++)
                     {
-                        if (SessionData.FieldRelation.DependentFields[i] != null && !(((FieldWrapper)SessionData.FieldRelation.DependentFields[i]).Field is eDocument.Controls.FieldRelations.FieldRelation))
+                        if (AdapterHeader.HasColumn(i))
                         {
                             tc = new TableCell();
                             this.Cells.Add(tc);

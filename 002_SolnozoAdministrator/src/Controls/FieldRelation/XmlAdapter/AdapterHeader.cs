@@ -23,6 +23,17 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
         {
         }
 
+        /// <summary>
+        /// Whether the session relation's dependent field at this index has a column: empty entries
+        /// and fields that are themselves field relations have none. Adapter makes its cells by the
+        /// same rule.
+        /// </summary>
+        internal static bool HasColumn(int i)
+        {
+            DependentField field = SessionData.FieldRelation.DependentFields[i];
+            return field != null && !(((FieldWrapper)field).Field is eDocument.Controls.FieldRelations.FieldRelation);
+        }
+
         protected override void CreateChildControls()
         {
             try
@@ -89,7 +100,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
                             {
                                 // Dependent fields that are themselves field relations get no
                                 // header column; Adapter leaves them out of its cells too.
-                                if (SessionData.FieldRelation.DependentFields[i] != null && ((FieldWrapper)SessionData.FieldRelation.DependentFields[i]).Field is eDocument.Controls.FieldRelations.FieldRelation)
+                                if (!HasColumn(i))
                                     continue;
 
                                 if (SessionData.FieldRelation.DependentFields[i] != null)
