@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Starts one of the web applications under Mono's FastCGI server behind nginx, on 127.0.0.1.
-#   ./start.sh receive [HTTP_PORT] [FASTCGI_PORT]   (001_SolnozoReceiveData, default port 8090)
-#   ./start.sh admin   [HTTP_PORT] [FASTCGI_PORT]   (002_SolnozoAdministrator with stubs/eDocumentServer
+#   ./start.sh receive [HTTP_PORT] [FASTCGI_PORT]   (Solnozo.ReceiveData, default port 8090)
+#   ./start.sh admin   [HTTP_PORT] [FASTCGI_PORT]   (Solnozo.Administrator with stubs/eDocumentServer
 #                                                    at /edocument/, default port 8080)
 # Build first with `dotnet build`. The web root is copied into a fresh run folder (RUN_DIR, or a
 # temporary one), so every start has its own settings, data and log files:
@@ -21,11 +21,11 @@ mkdir -p "$run"
 chmod 755 "$run"
 
 if [ "$app" = receive ]; then
-	cp -r "$here/001_SolnozoReceiveData/src" "$run/web"
+	cp -r "$here/Solnozo.ReceiveData/src" "$run/web"
 	if [ -n "${SETTINGS:-}" ]; then cp "$SETTINGS" "$run/web/Settings.ini"; fi
 	apps="/:$run/web"
 else
-	cp -r "$here/002_SolnozoAdministrator/src" "$run/web"
+	cp -r "$here/Solnozo.Administrator/src" "$run/web"
 	cp -r "$here/stubs/eDocumentServer" "$run/edocument"
 	mkdir -p "$run/edocument/bin" && cp "$run/web/bin/eDocument.dll" "$run/edocument/bin/"
 	cp "$here/stubs/eDocument/eDocumentData.xml" "$run/eDocumentData.xml"
