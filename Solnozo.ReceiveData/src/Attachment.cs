@@ -39,7 +39,7 @@ namespace Solnozo.ReceiveData
     }
 
 
-        internal void SetFiladata(byte[] filedata)
+        internal void SetFiledata(byte[] filedata)
         {
             this.filedata = filedata;
         }

@@ -34,7 +34,7 @@ namespace Solnozo.ReceiveData
 		protected void Application_Start(Object sender, EventArgs e)
 		{
 			// Initialize log4net
-			String log4netConfigPath = System.AppDomain.CurrentDomain.BaseDirectory.ToString() + "log.config";
+			String log4netConfigPath = System.AppDomain.CurrentDomain.BaseDirectory + "log.config";
 			System.IO.FileInfo log4netConfig = new System.IO.FileInfo(log4netConfigPath);
             // ConfigureAndWatch reloads logging settings when log.config changes, without
             // restarting the application.
@@ -53,7 +53,6 @@ namespace Solnozo.ReceiveData
             log.Debug("registering trigger for automatic updates");
             //Set default arguments for crontrigger
             
-            TimeSpan timeSpan = new TimeSpan(0, 0, 10);
             // The Quartz cron fields are sec min hour day month weekday, so the default runs daily
             // at 04:00:00.
             string cronExpression = "0 0 4 * * ?";
@@ -63,7 +62,7 @@ namespace Solnozo.ReceiveData
             {
                 // A parse failure is logged as fatal but startup continues with the default cron
                 // expression.
-                Nini.Config.IniConfigSource source = new Nini.Config.IniConfigSource(System.AppDomain.CurrentDomain.BaseDirectory.ToString() + @"\Settings.ini");
+                Nini.Config.IniConfigSource source = new Nini.Config.IniConfigSource(System.AppDomain.CurrentDomain.BaseDirectory + @"\Settings.ini");
                 if (source.Configs["Config"] != null
                     && source.Configs["Config"].Contains("Update cron expression"))
                 {

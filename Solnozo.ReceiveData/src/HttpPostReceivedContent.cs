@@ -340,8 +340,8 @@ namespace Solnozo.ReceiveData
                 if (agressorecord != null)
                 {
                     string base64text = agressorecord.InnerXml;
-                    byte[] da = Convert.FromBase64String(base64text);
-                    this._agressoRecord = System.Text.Encoding.GetEncoding("utf-8").GetString(da);
+                    byte[] data = Convert.FromBase64String(base64text);
+                    this._agressoRecord = System.Text.Encoding.GetEncoding("utf-8").GetString(data);
                     
                 }
                 else
@@ -397,7 +397,7 @@ namespace Solnozo.ReceiveData
                         // and "pdf" give "scan.pdf".
                         attachment.SetFilename(fileName + "." + fileExtension);
                         attachment.SetFileExtension(fileExtension);
-                        attachment.SetFiladata(binaryContent);
+                        attachment.SetFiledata(binaryContent);
 
                         list.Add(attachment);
                     }

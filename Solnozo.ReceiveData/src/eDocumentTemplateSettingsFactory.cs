@@ -110,7 +110,7 @@ namespace Solnozo.ReceiveData
             // later XPath use.
             settings.Namespaces = this.GetXmlNamespaces(receivedContent.XmlDocument);
 
-            log.Debug("eDocumentTemplateSettings = " + settings?.ToString());
+            log.Debug("eDocumentTemplateSettings = " + settings.ToString());
 
             return settings;
             }
@@ -319,7 +319,7 @@ namespace Solnozo.ReceiveData
         /// </summary>
         private void EnsureSourceConfig(IniConfigSource configuration) {
             if (configuration == null) {
-                source = new IniConfigSource(AppDomain.CurrentDomain.BaseDirectory.ToString() + @"\Settings.ini");
+                source = new IniConfigSource(AppDomain.CurrentDomain.BaseDirectory + @"\Settings.ini");
             } else {
                 source = configuration;
             }
