@@ -12,6 +12,7 @@ using eDocument.Consumer;
 using eDocument.Controls;
 using eDocument.Controls.FieldRelations;
 using eDocument.Consumer.Service;
+using Solnozo.Administrator.Common;
 
 
 namespace Solnozo.Administrator
@@ -22,11 +23,11 @@ namespace Solnozo.Administrator
 		{
 			set
 			{
-				HttpContext.Current.Session["__consumer"] = value;
+				HttpContext.Current.Session[SessionKeys.CONSUMER] = value;
 			}
             get
             {
-                return (eDocument.Core.Services.Service.Consumer)HttpContext.Current.Session["__consumer"];
+                return (eDocument.Core.Services.Service.Consumer)HttpContext.Current.Session[SessionKeys.CONSUMER];
             }
 		}
 
@@ -35,11 +36,11 @@ namespace Solnozo.Administrator
 		{
 			set
 			{
-				HttpContext.Current.Session["__fldrel"] = value;
+				HttpContext.Current.Session[SessionKeys.FIELDRELATION] = value;
 			}
 			get
 			{
-				return (FieldRelation)HttpContext.Current.Session["__fldrel"];
+				return (FieldRelation)HttpContext.Current.Session[SessionKeys.FIELDRELATION];
 			}
 		}
 
@@ -48,11 +49,11 @@ namespace Solnozo.Administrator
 		{
 			set
 			{
-				HttpContext.Current.Session["__ctgnm"] = value;
+				HttpContext.Current.Session[SessionKeys.CATEGORYNAME] = value;
 			}
 			get
 			{
-				return (string)HttpContext.Current.Session["__ctgnm"];
+				return (string)HttpContext.Current.Session[SessionKeys.CATEGORYNAME];
 			}
 		}
 
@@ -60,14 +61,14 @@ namespace Solnozo.Administrator
 		{
 			set
 			{
-				HttpContext.Current.Session["__subid"] = value;
+				HttpContext.Current.Session[SessionKeys.SUBSCRIPTIONID] = value;
 			}
 			get
 			{
 				Guid g = Guid.Empty;
-				if (HttpContext.Current.Session["__subid"] != null)
+				if (HttpContext.Current.Session[SessionKeys.SUBSCRIPTIONID] != null)
 				{
-					g = (Guid)HttpContext.Current.Session["__subid"];
+					g = (Guid)HttpContext.Current.Session[SessionKeys.SUBSCRIPTIONID];
 				}
 				return g;
 			}
@@ -77,14 +78,14 @@ namespace Solnozo.Administrator
 		{
 			set
 			{
-				HttpContext.Current.Session["__intgitms"] = value;
+				HttpContext.Current.Session[SessionKeys.INTEGRATIONITEMS] = value;
 			}
 			get
 			{
 				ArrayList integrationItems = null;
-				if (HttpContext.Current.Session["__intgitms"] != null)
+				if (HttpContext.Current.Session[SessionKeys.INTEGRATIONITEMS] != null)
 				{
-					integrationItems = (ArrayList)HttpContext.Current.Session["__intgitms"];
+					integrationItems = (ArrayList)HttpContext.Current.Session[SessionKeys.INTEGRATIONITEMS];
 				}
 				return integrationItems;
 			}
@@ -94,14 +95,14 @@ namespace Solnozo.Administrator
 		{
 			set
 			{
-				HttpContext.Current.Session["__xmladpts"] = value;
+				HttpContext.Current.Session[SessionKeys.XMLADAPTERS] = value;
 			}
 			get
 			{
 				ArrayList adapters = null;
-				if (HttpContext.Current.Session["__xmladpts"] != null)
+				if (HttpContext.Current.Session[SessionKeys.XMLADAPTERS] != null)
 				{
-					adapters = (ArrayList)HttpContext.Current.Session["__xmladpts"];
+					adapters = (ArrayList)HttpContext.Current.Session[SessionKeys.XMLADAPTERS];
 				}
 				return adapters;
 			}
@@ -112,11 +113,11 @@ namespace Solnozo.Administrator
 		{
 			set
 			{
-				HttpContext.Current.Session["__tmpltnm"] = value;
+				HttpContext.Current.Session[SessionKeys.TEMPLATENAME] = value;
 			}
 			get
 			{
-				return (string)HttpContext.Current.Session["__tmpltnm"];
+				return (string)HttpContext.Current.Session[SessionKeys.TEMPLATENAME];
 			}
 		}
 
@@ -125,14 +126,14 @@ namespace Solnozo.Administrator
 		{
 			set
 			{
-				HttpContext.Current.Session["__tmpltid"] = value;
+				HttpContext.Current.Session[SessionKeys.TEMPLATEID] = value;
 			}
 			get
 			{
 				Guid g = Guid.Empty;
-				if (HttpContext.Current.Session["__tmpltid"] != null)
+				if (HttpContext.Current.Session[SessionKeys.TEMPLATEID] != null)
 				{
-					g = (Guid)HttpContext.Current.Session["__tmpltid"];
+					g = (Guid)HttpContext.Current.Session[SessionKeys.TEMPLATEID];
 				}
 				return g;
 			}
@@ -143,11 +144,11 @@ namespace Solnozo.Administrator
 		{
 			set
 			{
-				HttpContext.Current.Session["__cattempsds"] = value;
+				HttpContext.Current.Session[SessionKeys.CATEGORIESTEMPLATESDATASET] = value;
 			}
 			get
 			{
-				return (eDocumentDataSet)HttpContext.Current.Session["__cattempsds"];
+				return (eDocumentDataSet)HttpContext.Current.Session[SessionKeys.CATEGORIESTEMPLATESDATASET];
 			}
 		}
 
