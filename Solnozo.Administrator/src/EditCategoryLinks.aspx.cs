@@ -206,7 +206,7 @@ namespace Solnozo.Administrator
 			ConsumerService consumerService = new ConsumerService();
 			DataSet kommuneDataset = consumerService.GetKommuneSkjemaByConsumerIDAndCategoryID(SessionData.Consumer.ConsumerID,new Guid(Request.QueryString["CategoryID"]));
 
-			dgLinks.DataSource = ((DataTable) kommuneDataset.Tables["KommuneSkjema"]).Select(null, "Name");
+			dgLinks.DataSource = kommuneDataset.Tables["KommuneSkjema"].Select(null, "Name");
 			dgLinks.DataBind();
 
 			lblDgMessage.Text = string.Empty;

@@ -189,7 +189,7 @@ namespace Solnozo.Administrator
                 eDocument.Consumer.ConsumerService cs = new eDocument.Consumer.ConsumerService();
                 Guid parentID = string.IsNullOrEmpty(Request.QueryString["ParentKeyValueID"]) ? Guid.Empty : new Guid(Request.QueryString["ParentKeyValueID"]);
                 IntegrationItem[] items = cs.GetIntegrationItemsBySubscriptionIDAndFieldRelationName(SessionData.SubscriptionID, SessionData.FieldRelation.Name, parentID);
-                MultipleChoiceControl mc = ((FieldWrapper)SessionData.FieldRelation.KeyField).Field as MultipleChoiceControl;
+                MultipleChoiceControl mc = SessionData.FieldRelation.KeyField.Field as MultipleChoiceControl;
                 if (items.Length > 0 && mc != null && mc.SortDirection == eDocument.Core.SortDirection.Custom)
                 {
                     bool missingIs = false;

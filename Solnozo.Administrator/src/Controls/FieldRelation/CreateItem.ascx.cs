@@ -105,7 +105,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation
             Table table = new Table();
             this.Controls.Add(table);
 
-            FieldWrapper keyField = (FieldWrapper)SessionData.FieldRelation.KeyField;
+            FieldWrapper keyField = SessionData.FieldRelation.KeyField;
             if (ModulHjelper.HasTwoKeyValueFields(SessionData.Consumer))
             {
                 AddTextBoxRow(table, keyField.Caption + " verdi", keyField.Field.InnerGuid);
@@ -121,9 +121,9 @@ namespace Solnozo.Administrator.Controls.FieldRelation
                 foreach (DependentField df in SessionData.FieldRelation.DependentFields)
                 {
                     // Nested field relations get their values on their own page.
-                    if (((FieldWrapper)df).Field is eDocument.Controls.FieldRelations.FieldRelation)
+                    if (df.Field is eDocument.Controls.FieldRelations.FieldRelation)
                         continue;
-                    AddTextBoxRow(table, ((FieldWrapper)df).Caption, ((FieldWrapper)df).Field.Name);
+                    AddTextBoxRow(table, df.Caption, df.Field.Name);
                 }
             }
 
@@ -199,7 +199,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation
                 ArrayList tmpArrayList = new ArrayList();
 				bool isKeyFieldCompleted = true;
 
-                string keyValueFieldName = ((FieldWrapper) SessionData.FieldRelation.KeyField).Field.InnerGuid;
+                string keyValueFieldName = SessionData.FieldRelation.KeyField.Field.InnerGuid;
 
                 // With one key-value field, the textbox matched is the caption field, identified
                 // by the "_caption" suffix.
@@ -224,12 +224,12 @@ namespace Solnozo.Administrator.Controls.FieldRelation
                             if (ModulHjelper.HasTwoKeyValueFields(SessionData.Consumer) &&
                                 string.IsNullOrEmpty(tb1.Text))
 						    {
-						        lblMissingKeyField.Text = "Du må angi verdi for " + ((FieldWrapper)SessionData.FieldRelation.KeyField).Caption;
+						        lblMissingKeyField.Text = "Du må angi verdi for " + SessionData.FieldRelation.KeyField.Caption;
 						        isKeyFieldCompleted = false;
 						    }
                             else if (string.IsNullOrEmpty(tb2.Text))
                             {
-                                lblMissingKeyField.Text = "Du må angi ledetekst for " + ((FieldWrapper)SessionData.FieldRelation.KeyField).Caption;
+                                lblMissingKeyField.Text = "Du må angi ledetekst for " + SessionData.FieldRelation.KeyField.Caption;
                                 isKeyFieldCompleted = false;
                             }
                             else
@@ -263,7 +263,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation
 						        catch (Exception ex)
 						        {
 						            StringBuilder sb = new StringBuilder();
-						            sb.Append(((FieldWrapper) SessionData.FieldRelation.KeyField).Caption);
+						            sb.Append(SessionData.FieldRelation.KeyField.Caption);
 						            sb.Append(" inneholder et eller flere ugyldige tegn: ");
 						            bool errorFound = false;
 						            string errorChar = "";

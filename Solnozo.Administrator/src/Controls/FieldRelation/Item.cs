@@ -133,7 +133,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation
 						if (SessionData.FieldRelation.DependentFields[i] != null)
 						{
 							// The final false makes the name match case-sensitive.
-							if (string.Compare(((FieldWrapper)SessionData.FieldRelation.DependentFields[i]).Field.Name, dependentValue.FieldName, false) == 0)
+							if (string.Compare(SessionData.FieldRelation.DependentFields[i].Field.Name, dependentValue.FieldName, false) == 0)
 							{
                                 if (SessionData.UseSpecificSortSequence)
                                 {
@@ -164,7 +164,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation
             return this._innerItem.DependentValue
                 .FirstOrDefault(dependentValue =>
                         dependentValue != null
-                        && dependentValue.FieldName == ((FieldWrapper)dependentField).Field.Name);
+                        && dependentValue.FieldName == dependentField.Field.Name);
         }
 
         /// <summary>
@@ -295,7 +295,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation
 						TableCell cell = new TableCell();
 						Cells.Add(cell);
 
-						eDocument.Controls.FieldRelations.FieldRelation fr = ((FieldWrapper)df).Field as eDocument.Controls.FieldRelations.FieldRelation;
+						eDocument.Controls.FieldRelations.FieldRelation fr = df.Field as eDocument.Controls.FieldRelations.FieldRelation;
 
 						if (fr != null)
 						{
@@ -476,7 +476,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation
 						TableCell cell = new TableCell();
 						Cells.Add(cell);
 
-						eDocument.Controls.FieldRelations.FieldRelation fieldRelation = ((FieldWrapper)df).Field as eDocument.Controls.FieldRelations.FieldRelation;
+						eDocument.Controls.FieldRelations.FieldRelation fieldRelation = df.Field as eDocument.Controls.FieldRelations.FieldRelation;
 
 						if (fieldRelation != null)
 						{
@@ -858,7 +858,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation
 									// Error if we don't have a value.
 									else
 									{
-										SetErrorMessage("Du må angi verdi for " + ((FieldWrapper)SessionData.FieldRelation.KeyField).Caption);
+										SetErrorMessage("Du må angi verdi for " + SessionData.FieldRelation.KeyField.Caption);
 										saveFailed = true;
 									}
 							}
@@ -880,7 +880,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation
 									// Error if we don't have a value.
 									else
 									{
-										SetErrorMessage("Du må angi ledetekst for " + ((FieldWrapper)SessionData.FieldRelation.KeyField).Caption);
+										SetErrorMessage("Du må angi ledetekst for " + SessionData.FieldRelation.KeyField.Caption);
 										saveFailed = true;
 									}
 							}

@@ -76,7 +76,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation
 
             if (SessionData.FieldRelation != null && SessionData.FieldRelation.KeyField != null)
             {
-                string keyCaption = ((FieldWrapper)SessionData.FieldRelation.KeyField).Caption;
+                string keyCaption = SessionData.FieldRelation.KeyField.Caption;
 
                 // Sequence, up and down
                 if (SessionData.UseSpecificSortSequence)
@@ -101,7 +101,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation
                 {
                     foreach (DependentField df in SessionData.FieldRelation.DependentFields)
                     {
-                        AddColumn(((FieldWrapper)df).Caption, ((FieldWrapper)df).Field.Name);
+                        AddColumn(df.Caption, df.Field.Name);
                     }
                 }
 

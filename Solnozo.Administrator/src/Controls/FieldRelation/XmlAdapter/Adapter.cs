@@ -133,7 +133,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
                     {
                         if (SessionData.FieldRelation.DependentFields[i] != null)
                         {
-                            if (string.Compare(((INameable)((FieldWrapper)SessionData.FieldRelation.DependentFields[i]).Field).Name, dependentValue.Name, false) == 0)
+                            if (string.Compare(SessionData.FieldRelation.DependentFields[i].Field.Name, dependentValue.Name, false) == 0)
                             {
                                 return index;
                             }

@@ -31,7 +31,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
         internal static bool HasColumn(int i)
         {
             DependentField field = SessionData.FieldRelation.DependentFields[i];
-            return field != null && !(((FieldWrapper)field).Field is eDocument.Controls.FieldRelations.FieldRelation);
+            return field != null && !(field.Field is eDocument.Controls.FieldRelations.FieldRelation);
         }
 
         protected override void CreateChildControls()
@@ -61,7 +61,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
                         // Item XPath
                         th = new TableHeaderCell();
                         lbl = new Label();
-                        lbl.Text = "XPath " + System.Web.HttpUtility.HtmlEncode(((eDocument.Controls.Field)SessionData.FieldRelation).Caption);
+                        lbl.Text = "XPath " + System.Web.HttpUtility.HtmlEncode(SessionData.FieldRelation.Caption);
                         th.Controls.Add(lbl);
                         th.VerticalAlign = VerticalAlign.Middle;
                         this.Cells.Add(th);
@@ -80,7 +80,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
                         // XPathValue
                         th = new TableHeaderCell();
                         lbl = new Label();
-                        lbl.Text = "XPath " + ((FieldWrapper)SessionData.FieldRelation.KeyField).Caption + " verdi";
+                        lbl.Text = "XPath " + SessionData.FieldRelation.KeyField.Caption + " verdi";
                         th.Controls.Add(lbl);
                         th.VerticalAlign = VerticalAlign.Middle;
                         this.Cells.Add(th);
@@ -88,7 +88,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
                         // XPathCaption
                         th = new TableHeaderCell();
                         lbl = new Label();
-                        lbl.Text = "XPath " + ((FieldWrapper)SessionData.FieldRelation.KeyField).Caption + " ledetekst";
+                        lbl.Text = "XPath " + SessionData.FieldRelation.KeyField.Caption + " ledetekst";
                         th.Controls.Add(lbl);
                         th.VerticalAlign = VerticalAlign.Middle;
                         this.Cells.Add(th);
@@ -107,7 +107,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
                                 {
                                     th = new TableHeaderCell();
                                     lbl = new Label();
-                                    lbl.Text = ((FieldWrapper)SessionData.FieldRelation.DependentFields[i]).Caption;
+                                    lbl.Text = SessionData.FieldRelation.DependentFields[i].Caption;
                                     th.Controls.Add(lbl);
                                     th.VerticalAlign = VerticalAlign.Middle;
                                     this.Cells.Add(th);

@@ -247,16 +247,16 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
 							{
 								if (SessionData.FieldRelation.DependentFields[i] != null)
 								{
-									if (((FieldWrapper)SessionData.FieldRelation.DependentFields[i]).Field != null)
+									if (SessionData.FieldRelation.DependentFields[i].Field != null)
 									{
-										if (((FieldWrapper)SessionData.FieldRelation.DependentFields[i]).Field is eDocument.Controls.FieldRelations.FieldRelation)
+										if (SessionData.FieldRelation.DependentFields[i].Field is eDocument.Controls.FieldRelations.FieldRelation)
 											continue;
 
 										Label lblXPathDependent = new Label();
-										lblXPathDependent.Text = "XPath " + ((FieldWrapper)SessionData.FieldRelation.DependentFields[i]).Caption;
+										lblXPathDependent.Text = "XPath " + SessionData.FieldRelation.DependentFields[i].Caption;
 
 										TextBox txtXPathDependent = new TextBox();
-										txtXPathDependent.ID = ((INameable)(object)((FieldWrapper)SessionData.FieldRelation.DependentFields[i]).Field).Name;
+										txtXPathDependent.ID = SessionData.FieldRelation.DependentFields[i].Field.Name;
 										txtXPathDependent.Width = Unit.Pixel(400);
 										this._controls.Add(txtXPathDependent);
 
@@ -282,7 +282,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
 											+ " [ERR3=33000]"
 											+ " The FieldRelation with name = " + HttpContext.Current.Request.QueryString["FieldRelationName"] + " has a DependentField at index = " + i 
 											+ ", but the DependentField has no Field. Please ensure that all DependentFields contains a Field. DependentField.Caption = " 
-											+ ((FieldWrapper)SessionData.FieldRelation.DependentFields[i]).Caption);
+											+ SessionData.FieldRelation.DependentFields[i].Caption);
 									}
 								}
 							}
