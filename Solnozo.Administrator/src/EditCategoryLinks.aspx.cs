@@ -161,21 +161,21 @@ namespace Solnozo.Administrator
 				{
 					ConsumerService consumerService = new ConsumerService();
 			
-					KommuneSkjema searchResults = new KommuneSkjema();
+					KommuneSkjema kommuneSkjema = new KommuneSkjema();
 	
-					searchResults.Binary = null;
-					searchResults.Comment = txtComment.Text;
-					searchResults.ConsumerID = SessionData.Consumer.ConsumerID;
-					searchResults.CreatedOn = DateTime.Now;
-					searchResults.eDocumentTemplateCategoryID = new Guid(Request.QueryString["CategoryID"]);
-					searchResults.FileType = ddlLinkType.SelectedValue;
-					searchResults.KommuneSkjemaID = Guid.NewGuid();
-					searchResults.Name = txtLinkName.Text;
-					searchResults.OpenInNewWindow = chkTarget_blank.Checked;
-					searchResults.URL = txtUrl.Text;
+					kommuneSkjema.Binary = null;
+					kommuneSkjema.Comment = txtComment.Text;
+					kommuneSkjema.ConsumerID = SessionData.Consumer.ConsumerID;
+					kommuneSkjema.CreatedOn = DateTime.Now;
+					kommuneSkjema.eDocumentTemplateCategoryID = new Guid(Request.QueryString["CategoryID"]);
+					kommuneSkjema.FileType = ddlLinkType.SelectedValue;
+					kommuneSkjema.KommuneSkjemaID = Guid.NewGuid();
+					kommuneSkjema.Name = txtLinkName.Text;
+					kommuneSkjema.OpenInNewWindow = chkTarget_blank.Checked;
+					kommuneSkjema.URL = txtUrl.Text;
 					
 					//save
-					consumerService.UpdateKommuneSkjema(searchResults);
+					consumerService.UpdateKommuneSkjema(kommuneSkjema);
 					LoadGrid();
 				}
 			}

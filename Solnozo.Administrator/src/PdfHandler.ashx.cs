@@ -17,28 +17,28 @@ namespace Solnozo.Administrator {
 			string culture = context.Request.QueryString["culture"];
 
 			CoreService coreService = CoreService.Default;
-			GetTemplatePdfResponse getKommuneSkjemaPdfResponse = coreService.GetTemplatePdf(eDocumentTemplateID, subscriberConsumerID, null, culture);
-			if (!getKommuneSkjemaPdfResponse.IsSuccess)
+			GetTemplatePdfResponse templatePdfResponse = coreService.GetTemplatePdf(eDocumentTemplateID, subscriberConsumerID, null, culture);
+			if (!templatePdfResponse.IsSuccess)
 			{
 				context.Response.Write( string.Format( "En feil oppstod [ERR={0}] [MSG={1}]",
-					getKommuneSkjemaPdfResponse.ErrorCode,
-					getKommuneSkjemaPdfResponse.Message
+					templatePdfResponse.ErrorCode,
+					templatePdfResponse.Message
 					));
 			}
 			else
 			{
 				string fileName = "skjema";
-				if (getKommuneSkjemaPdfResponse.FormID.Trim().Length > 0)
-					fileName = getKommuneSkjemaPdfResponse.FormID;
-				else if (getKommuneSkjemaPdfResponse.TemplateName.Trim().Length > 0)
-					fileName = getKommuneSkjemaPdfResponse.TemplateName;
+				if (templatePdfResponse.FormID.Trim().Length > 0)
+					fileName = templatePdfResponse.FormID;
+				else if (templatePdfResponse.TemplateName.Trim().Length > 0)
+					fileName = templatePdfResponse.TemplateName;
 
 				context.Response.Clear();
 
 				context.Response.Buffer = true;
 				context.Response.ContentType = "application/pdf";
 				context.Response.AddHeader("content-disposition", string.Format("inline; filename={0}.pdf", fileName));
-				context.Response.BinaryWrite(getKommuneSkjemaPdfResponse.PdfBinary);
+				context.Response.BinaryWrite(templatePdfResponse.PdfBinary);
 				context.Response.End();
 			}
 		}

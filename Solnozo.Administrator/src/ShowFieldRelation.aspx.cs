@@ -192,17 +192,17 @@ namespace Solnozo.Administrator
                 MultipleChoiceControl mc = SessionData.FieldRelation.KeyField.Field as MultipleChoiceControl;
                 if (items.Length > 0 && mc != null && mc.SortDirection == eDocument.Core.SortDirection.Custom)
                 {
-                    bool missingIs = false;
+                    bool missingSequence = false;
                     for (int i = 0; i < items.Length; i++)
                     {
                         if (items[i].Source == IntegrationItemSource.eDocument) // eDocuments usually misses the Sequence
                         {
-                            missingIs = true;
+                            missingSequence = true;
                             ItemHeader.CurrentSortColumn = "keyfieldcaption";
                             break;
                         }
                     }
-                    if (!missingIs)
+                    if (!missingSequence)
                     {
                         SessionData.UseSpecificSortSequence = true;
                         ItemHeader.CurrentSortColumn = "sequence";

@@ -75,11 +75,11 @@ namespace Solnozo.Administrator
 
             if (success)
             {
-                var x = CoreService.Default.SetXslParams(new Guid(Request.QueryString["SubscriptionID"]), parameters.ToArray(), SessionData.Consumer.ConsumerID);
-                if (x.IsSuccess)
+                var result = CoreService.Default.SetXslParams(new Guid(Request.QueryString["SubscriptionID"]), parameters.ToArray(), SessionData.Consumer.ConsumerID);
+                if (result.IsSuccess)
                     SetMessage("Verdier lagret", true);
                 else
-                    SetMessage("En feil oppstod ved lagring: " + x.Message, false);
+                    SetMessage("En feil oppstod ved lagring: " + result.Message, false);
             }
             else
                 SetMessage("Verdiene ble ikke lagret fordi en eller flere av verdiene ikke har gyldig format.", false);

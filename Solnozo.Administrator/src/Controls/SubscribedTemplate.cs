@@ -66,8 +66,8 @@ namespace Solnozo.Administrator.Controls
             string cultures = _subscribedTemplate.AvailableCultures;
             if (!string.IsNullOrEmpty(cultures))
             {
-                string[] cultu = cultures.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                availableCultures = new List<string>(cultu);
+                string[] culturesOnSubscription = cultures.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                availableCultures = new List<string>(culturesOnSubscription);
             }
 
             return availableCultures;

@@ -511,8 +511,8 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
             DeleteXmlAdapterRequest request = new DeleteXmlAdapterRequest();
             request.XmlIntegrationDataAdapterID = this._innerAdapter.XmlIntegrationDataAdapterID;
 
-            eDocument.Consumer.ConsumerService staticService = new eDocument.Consumer.ConsumerService();
-            staticService.DeleteXmlAdapter(request);
+            eDocument.Consumer.ConsumerService consumerService = new eDocument.Consumer.ConsumerService();
+            consumerService.DeleteXmlAdapter(request);
 
             this.OnItemDeleted(new EventArgs());
 
@@ -612,8 +612,8 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
                 {
                     log.Debug("Found changes. Persisting data.");
 
-                    eDocument.Consumer.ConsumerService staticService = new eDocument.Consumer.ConsumerService();
-                    staticService.UpdateXmlAdapter(request);
+                    eDocument.Consumer.ConsumerService consumerService = new eDocument.Consumer.ConsumerService();
+                    consumerService.UpdateXmlAdapter(request);
 
                     // Rebuilding in view mode right after this replaces lblMessage, so the OK text
                     // is not what the page ends up showing.
@@ -672,8 +672,8 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
             DeleteXmlAdapterRequest request = new DeleteXmlAdapterRequest();
             request.XmlIntegrationDataAdapterID = this._innerAdapter.XmlIntegrationDataAdapterID;
 
-            eDocument.Consumer.ConsumerService staticService = new eDocument.Consumer.ConsumerService();
-            staticService.DeleteXmlAdapter(request);
+            eDocument.Consumer.ConsumerService consumerService = new eDocument.Consumer.ConsumerService();
+            consumerService.DeleteXmlAdapter(request);
 
             this.OnItemDeleted(new EventArgs());
 
