@@ -88,10 +88,6 @@ namespace Solnozo.Administrator
 
 		private void LoadValues()
 		{
-			ConsumerService consumerService = new ConsumerService();
-			Guid categoryID = new Guid(Request.QueryString["CategoryID"]);
-			Guid consumerID = SessionData.Consumer.ConsumerID;
-
 			LoadGrid();
 		}
 

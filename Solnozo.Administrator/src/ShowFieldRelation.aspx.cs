@@ -80,7 +80,7 @@ namespace Solnozo.Administrator
 			}
 			catch (Exception ex)
 			{
-                log.Error($"[ERR1=D100] [ERR2=22016] [ERR3=33000] [Username = " + SessionData.Consumer?.Username + "], FieldRelationID =  " + Request.QueryString["FieldRelationID"] + ex.Message, ex);
+                log.Error("[ERR1=D100] [ERR2=22016] [ERR3=33000] [Username = " + SessionData.Consumer?.Username + "], FieldRelationID =  " + Request.QueryString["FieldRelationID"] + ex.Message, ex);
                 lblMessage.Text = "En feil oppstod. Vennligst forsøk igjen senere.";
             }
 		}
@@ -171,7 +171,7 @@ namespace Solnozo.Administrator
                 // Sjekk forsøk #1 og #2
 				if (SessionData.FieldRelation == null)
 				{
-                    log.Error($"[ERR1=D130] [ERR2=22017] [ERR3=33000]" + " No FieldRelation with name = " + Request.QueryString["FieldRelationName"] + " was found. Is the database out of sync with the edoc object?");
+                    log.Error("[ERR1=D130] [ERR2=22017] [ERR3=33000]" + " No FieldRelation with name = " + Request.QueryString["FieldRelationName"] + " was found. Is the database out of sync with the edoc object?");
 					lblMessage.Text = "En feil har oppstått. Ta kontakt med support.";
 					return false;
 				}
@@ -250,7 +250,7 @@ namespace Solnozo.Administrator
                         }
                         catch (Exception e)
                         {
-                            log.Error($"[ERR1=D100] [ERR2=22023] [ERR3=33000] [Username = " + SessionData.Consumer.Username + "], FieldRelationID =  " + HttpContext.Current.Request.QueryString["FieldRelationID"] + e.Message, e);
+                            log.Error("[ERR1=D100] [ERR2=22023] [ERR3=33000] [Username = " + SessionData.Consumer.Username + "], FieldRelationID =  " + HttpContext.Current.Request.QueryString["FieldRelationID"] + e.Message, e);
                             SetErrorMessage("En feil oppstod: " + e.Message);
                         }
 

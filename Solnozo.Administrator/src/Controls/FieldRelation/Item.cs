@@ -929,7 +929,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation
 									}
 									catch (FormatException)
 									{
-										SetErrorMessage(lblMessage.Text = "Dato angitt som til-dato er ikke gyldig: " + HttpUtility.HtmlEncode(tb.Text)); 
+										SetErrorMessage("Dato angitt som til-dato er ikke gyldig: " + HttpUtility.HtmlEncode(tb.Text));
                                         saveFailed = true;
 									}
 								}

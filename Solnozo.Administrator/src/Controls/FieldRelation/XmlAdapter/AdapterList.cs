@@ -67,7 +67,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
 
                 // The header is added only when at least one adapter exists, so an empty list
                 // renders no rows at all.
-                if (Solnozo.Administrator.SessionData.XmlAdapters != null && SessionData.XmlAdapters != null && SessionData.XmlAdapters.Count != 0)
+                if (SessionData.XmlAdapters != null && SessionData.XmlAdapters.Count != 0)
                 {
                     AdapterHeader ah = new AdapterHeader();
                     this.Rows.Add(ah);
@@ -88,7 +88,7 @@ namespace Solnozo.Administrator.Controls.FieldRelation.XmlAdapter
 
                                 // Shades rows with even index (0, 2, 4) in light gray. Nulls are
                                 // skipped but still count toward i, so the banding can shift.
-                                if (i == 0 || i % 2 == 0)
+                                if (i % 2 == 0)
                                 {
                                     adapter.BackColor = System.Drawing.Color.LightGray;
                                 }
