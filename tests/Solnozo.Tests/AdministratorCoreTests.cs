@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Solnozo.Tests
 {
-    /// <summary>Issue 4: log in and out, the main page, the master page's menu, NoAccess, the breadcrumb.</summary>
+    /// <summary>Log in and out, the main page, the master page's menu, NoAccess, the breadcrumb.</summary>
     [Collection("admin")]
     public class AdministratorCoreTests
     {

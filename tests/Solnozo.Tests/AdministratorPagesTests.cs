@@ -7,7 +7,7 @@ using Xunit;
 namespace Solnozo.Tests
 {
     /// <summary>
-    /// The category, profile and subscription pages of the Administrator (issue 5), through the started site.
+    /// The category, profile and subscription pages of the Administrator, through the started site.
     /// </summary>
     [Collection("admin")]
     public class AdministratorPagesTests

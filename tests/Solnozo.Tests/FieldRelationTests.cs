@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Solnozo.Tests
 {
-    /// <summary>Issue 6: field values (field relations), copying values, and XML import.</summary>
+    /// <summary>Field values (field relations), copying values, and XML import.</summary>
     [Collection("admin")]
     public class FieldRelationTests
     {

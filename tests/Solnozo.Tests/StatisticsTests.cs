@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Solnozo.Tests
 {
-    /// <summary>Issue 7: statistics search with CSV export, checked against the seed's submitted instances.</summary>
+    /// <summary>Statistics search with CSV export, checked against the seed's submitted instances.</summary>
     [Collection("admin")]
     public class StatisticsTests
     {
